@@ -1,4 +1,4 @@
-namespace PelsaTro
+namespace DorsaRel
 {
     /// <summary>
     /// Inspects the running executable's name.

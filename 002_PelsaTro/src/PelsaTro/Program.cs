@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using PelsaTro.CentralServerUpdate;
-using PelsaTro.Updaters;
+using DorsaRel.CentralServerUpdate;
+using DorsaRel.Updaters;
 using UpdaterCommon;
 using UpdaterCommon.Updaters;
 
-namespace PelsaTro
+namespace DorsaRel
 {
     /// <summary>
     /// Entry point. It picks one update branch in a fixed order: NVR, centralized (CSU), then

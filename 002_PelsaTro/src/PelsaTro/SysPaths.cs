@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using CommonTools.RegistryKey;
-using PelsaTro.Utils;
+using DorsaRel.Utils;
 using UpdaterCommon;
 using static System.Environment;
 
-namespace PelsaTro
+namespace DorsaRel
 {
     /// <summary>
     /// Resolves the updater's own folders, the ProgramData folders and the installed product

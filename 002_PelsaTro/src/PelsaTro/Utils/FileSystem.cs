@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace PelsaTro.Utils
+namespace DorsaRel.Utils
 {
     /// <summary>
     /// Directory helpers. They overwrite existing files and recurse through subfolders.

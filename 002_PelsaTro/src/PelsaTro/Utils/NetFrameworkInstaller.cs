@@ -6,7 +6,7 @@ using System.Threading;
 using CommonTools.RegistryKey;
 using UpdaterCommon;
 
-namespace PelsaTro.Utils
+namespace DorsaRel.Utils
 {
     /// <summary>
     /// Runs bundled runtime installers from a folder and reports whether a reboot is needed.
