@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,10 +20,22 @@ namespace Updater.Tests
 
         public Package()
         {
+            ForgetInstallations();
             Shell(Path.Combine(Stubs, "make-package.sh"), Dir);
         }
 
+        /// <summary>Part of a stand-in's name: that stand-in exits 1.</summary>
+        public string Fail = "";
+
         public string Log => File.Exists(Path.Combine(Dir, "stub.log")) ? File.ReadAllText(Path.Combine(Dir, "stub.log")) : "";
+
+        /// <summary>Waits a little for a line from a program the updater started without waiting.</summary>
+        public void AssertLogged(string call)
+        {
+            for (var i = 0; i < 50 && !Log.Contains(call); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Contains(call, Log);
+        }
 
         public int Run(params string[] args) => Shell("mono", Path.Combine(Dir, "PelsaTro.exe") + " " + string.Join(" ", args));
 
@@ -32,11 +45,29 @@ namespace Updater.Tests
             info.EnvironmentVariables["PATH"] = Stubs + ":" + Path.Combine(Stubs, "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["STUB_LOG"] = Path.Combine(Dir, "stub.log");
+            info.EnvironmentVariables["STUB_FAIL"] = Fail;
             using (var process = Process.Start(info))
             {
                 process.WaitForExit();
                 return process.ExitCode;
             }
+        }
+
+        /// <summary>Each test starts on a machine where the stand-ins have installed nothing.</summary>
+        private static void ForgetInstallations()
+        {
+            const string uninstall = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+            using (var key = Registry.LocalMachine.OpenSubKey(uninstall, true))
+                foreach (var name in key?.GetSubKeyNames() ?? new string[0])
+                    if (name.StartsWith("Brirarel", StringComparison.OrdinalIgnoreCase))
+                        key.DeleteSubKeyTree(name);
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\Brirarel", false);
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Brirarel", false);
+            var data = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            foreach (var dir in new[] { Path.Combine(Path.GetTempPath(), "lornelio"), Path.Combine(data, "BrirarelServerConfigs"),
+                         Path.Combine(data, "BrirarelConfig"), Path.Combine(data, "Microsoft", "Windows", "Start Menu", "Programs", "Brirarel Server") })
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
         }
 
         private static string FindRoot()

@@ -80,8 +80,8 @@ namespace DorsaRel
                     return 0;
                 }
 
-                // This loop reads the external arguments file but never uses the result. Every
-                // path that reaches the end throws and returns 1.
+                // -externalargs names a file of arguments, one a line (written before a reboot by
+                // the NVR branch); the run carries on with them. Every other path throws and returns 1.
                 for (int i = 0; i < args.Length; i++)
                 {
                     // Start configuration 
@@ -95,7 +95,7 @@ namespace DorsaRel
                         if (newArgs == null)
                             break;
 
-                        break;
+                        return Main(newArgs);
                     }
                 }
 
