@@ -48,5 +48,92 @@ namespace Updater.Tests
             Assert.Equal(Path.Combine(root, "0010_2.2_2026-1-2_1-1-1"), CasWorker.FindLastFolderInReverts());
             Directory.Delete(root, true);
         }
+
+        private static readonly string Reverts = SysPaths.RevertVersionInstallerPath;
+
+        [Fact]
+        public void ServerBackupOfInstalledServerFillsBackupAndWritesRevertScript()
+        {
+            using (var package = new Package())
+            {
+                package.InstallServer();
+                Assert.Equal(0, package.Run("-serverbackup"));
+
+                var backup = Path.Combine(package.Dir, "Backup");
+                Assert.True(File.Exists(Path.Combine(backup, "Binaries", "Common.dll")));
+                Assert.True(File.Exists(Path.Combine(backup, "Configs", "Server.SrvConf")));
+                Assert.True(File.Exists(Path.Combine(backup, "Shortcuts", "Brirarel Server", "Lornelio.lnk")));
+                Assert.Contains(package.Server, File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup3_x64.reg")));
+                Assert.Equal("cd %~dp0\ncall PelsaTro.exe -serverrevert\n", File.ReadAllText(Path.Combine(package.Dir, "RunRevert.bat")));
+            }
+        }
+
+        [Fact]
+        public void SafeServerUpdateBacksUpThroughSavedUpdaterInstallsAndKeepsNewestRollbackFolders()
+        {
+            using (var first = new Package())
+            using (var second = new Package("2.6.0"))
+            {
+                foreach (var name in new[] { "0001_1.0_2020-1-1_1-1-1", "0003_1.1_2020-1-1_1-1-1", "junk" })
+                    Directory.CreateDirectory(Path.Combine(Reverts, name));
+
+                Assert.Equal(0, first.Run("-safeserverupdate", "-DIR", first.Server, "/LANG=de"));
+                Assert.Equal(0, second.Run("-safeserverupdate", "-DIR", first.Server));
+
+                Assert.Equal("0", File.ReadAllText(SysPaths.UpdaterExitCodeFilePath));
+                Assert.Contains("sc stop LornelioServer", second.Log);
+                Assert.Contains($"LornelioServer server installer.exe /verysilent /DIR={first.Server} /LANG=de /AUTORUNSERVER true /SkipLatinCheck=yes", second.Log);
+                Assert.True(File.Exists(Path.Combine(first.Server, "port")));
+                var folders = Directory.GetDirectories(Reverts).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+                Assert.Equal(new[] { "0003_1.1", "0004_2.5.0", "0005_2.6.0" }, folders.Select(n => n.Substring(0, n.IndexOf('_', 5))));
+                foreach (var file in new[] { "PelsaTro.exe", "netstandard.dll", "UpdaterCommon.dll", "package.xml" })
+                    Assert.True(File.Exists(Path.Combine(Reverts, folders[2], file)));
+                Assert.Equal("2.5.0", File.ReadAllText(Path.Combine(Reverts, folders[1], "Backup", "Binaries", "version.txt")));
+            }
+        }
+
+        [Fact]
+        public void ServerRevertRestoresTheBackedUpInstallationAndStartsIt()
+        {
+            using (var first = new Package())
+            using (var second = new Package("2.6.0"))
+            {
+                first.Run("-safeserverupdate", "-DIR", first.Server);
+                second.Run("-safeserverupdate", "-DIR", first.Server);
+                File.WriteAllText(Path.Combine(first.Server, "stray.txt"), "left by the update");
+
+                Assert.Equal(0, first.RunIn(Directory.GetDirectories(Reverts, "0001_*").Single(), "-serverrevert"));
+
+                Assert.False(File.Exists(Path.Combine(first.Server, "stray.txt")));
+                Assert.Equal("2.5.0", File.ReadAllText(Path.Combine(first.Server, "version.txt")));
+                Assert.Equal("2.5.0", File.ReadAllText(Path.Combine(SysPaths.AppConfigsPath, "Server.SrvConf")));
+                using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Brirarel"))
+                    Assert.Equal("2.5.0", key.GetValue("Version"));
+                Assert.Contains("reg import", first.Log);
+                first.AssertLogged("Lornelio.exe \n");
+            }
+        }
+
+        [Fact]
+        public void SafeServerUpdateRevertsAfterFailedInstallerAndFromCommonInstallerToleratesFailedBackup()
+        {
+            using (var first = new Package())
+            using (var second = new Package("2.6.0"))
+            {
+                first.Run("-safeserverupdate", "-DIR", first.Server);
+                second.Fail = "server installer";
+                Assert.Equal((int)ExitCode.CentralUpdaterError, second.Run("-safeserverupdate", "-DIR", first.Server));
+                Assert.Equal("11", File.ReadAllText(SysPaths.UpdaterExitCodeFilePath));
+                second.AssertLogged("Lornelio.exe \n");
+                Assert.Single(Directory.GetDirectories(Reverts));
+
+                second.Fail = "";
+                File.Delete(Path.Combine(first.Server, "Common.dll"));
+                Assert.Equal((int)CasExitCodes.CreatingErrorBackup, second.Run("-safeserverupdate", "-DIR", first.Server));
+                Assert.Equal(0, second.Run("-safeserverupdate", "-DIR", first.Server, "/COMMON"));
+                Assert.Contains("/AUTORUNSERVER false", second.Log);
+                Assert.False(File.Exists(Path.Combine(first.Server, "port")));
+            }
+        }
     }
 }

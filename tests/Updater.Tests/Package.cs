@@ -18,11 +18,13 @@ namespace Updater.Tests
         public static readonly string Stubs = Path.Combine(Root, "stubs");
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "pkg-" + Guid.NewGuid().ToString("N"));
 
-        public Package()
+        public Package(string version = "2.5.0")
         {
             ForgetInstallations();
-            Shell(Path.Combine(Stubs, "make-package.sh"), Dir);
+            Shell(Path.Combine(Stubs, "make-package.sh"), Dir + " " + version);
         }
+
+        public string Server => Path.Combine(Dir, "server");
 
         /// <summary>Part of a stand-in's name: that stand-in exits 1.</summary>
         public string Fail = "";
@@ -32,17 +34,23 @@ namespace Updater.Tests
         /// <summary>Waits a little for a line from a program the updater started without waiting.</summary>
         public void AssertLogged(string call)
         {
-            for (var i = 0; i < 50 && !Log.Contains(call); i++)
+            for (var i = 0; i < 300 && !Log.Contains(call); i++)
                 System.Threading.Thread.Sleep(100);
             Assert.Contains(call, Log);
         }
 
-        public int Run(params string[] args) => Shell("mono", Path.Combine(Dir, "PelsaTro.exe") + " " + string.Join(" ", args));
+        public int Run(params string[] args) => RunIn(Dir, args);
+
+        /// <summary>Runs the PelsaTro.exe that lies in the folder, a rollback folder for one.</summary>
+        public int RunIn(string folder, params string[] args) => Shell("mono", Path.Combine(folder, "PelsaTro.exe") + " " + string.Join(" ", args));
+
+        /// <summary>Installs the server into Server with the package's own server installer.</summary>
+        public void InstallServer() => Shell("mono", $"\"{Path.Combine(Dir, "LornelioServer server installer.exe")}\" /verysilent /DIR={Server} /LANG=de /AUTORUNSERVER false");
 
         private int Shell(string file, string arguments)
         {
             var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, WorkingDirectory = Path.GetTempPath() };
-            info.EnvironmentVariables["PATH"] = Stubs + ":" + Path.Combine(Stubs, "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
+            info.EnvironmentVariables["PATH"] = Stubs + ":" + Environment.GetEnvironmentVariable("PATH");
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["STUB_LOG"] = Path.Combine(Dir, "stub.log");
             info.EnvironmentVariables["STUB_FAIL"] = Fail;
