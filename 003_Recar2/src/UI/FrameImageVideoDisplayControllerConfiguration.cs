@@ -113,7 +113,7 @@ internal sealed class FrameImageVideoDisplayControllerConfiguration
         || ShowRecognitionStage
         || ShowMotionData
         || !ShowRecognizedNumber
-        || VideoSourceWidgetsVisibility != OverlayVisibility.Auto
+        || VideoSourceWidgetsVisibility != OverlayVisibility.OnHover
         || ShowDecisionInfo;
 
     /// <summary>
@@ -296,7 +296,7 @@ internal sealed class FrameImageVideoDisplayControllerConfiguration
     {
         public const bool ShowChannelName = true;
         public const bool ShowFps = true;
-        public const OverlayVisibility VideoSourceWidgetsVisibility = OverlayVisibility.Auto;
+        public const OverlayVisibility VideoSourceWidgetsVisibility = OverlayVisibility.OnHover;
         public const bool ShowVideoStream = true;
         public const bool ShowImageContrast = false;
         public const bool ShowRecognitionStage = false;

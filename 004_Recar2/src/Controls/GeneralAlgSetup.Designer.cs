@@ -1044,7 +1044,7 @@ namespace Recar2.Controls
 
         }
         #endregion
-        [Dalledor.NotNull]
-        private static Dalledor.Localization.LocalizationScope LocalizationScope { get; } = new("Recar2.Core.GeneralAlgSetup");
+        [Mallenom.NotNull]
+        private static Mallenom.Localization.LocalizationScope LocalizationScope { get; } = new("Recar2.Core.GeneralAlgSetup");
     }
 }

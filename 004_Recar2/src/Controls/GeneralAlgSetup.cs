@@ -3,10 +3,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Dalledor.Localization;
-using Dalledor.Localization.WinForms;
-using Dalledor.Setup;
-using Dalledor.Verify;
+using Mallenom.Localization;
+using Mallenom.Localization.WinForms;
+using Mallenom.Setup;
+using static Mallenom.Verify;
 
 using Recar2.Core;
 using Recar2.Core.UI;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Dalledor;
+using Mallenom;
 
 namespace Recar2.Controls;
 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Dalledor;
-using Dalledor.Diagnostics.Logs;
-using Dalledor.Imaging;
-using Dalledor.Video.Controls;
+using Mallenom;
+using Mallenom.Diagnostics.Logs;
+using Mallenom.Imaging;
+using Mallenom.Video.Controls;
 using Recar2.Core;
 using Recar2.Core.UI;
 

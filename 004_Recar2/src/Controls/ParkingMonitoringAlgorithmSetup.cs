@@ -1,9 +1,9 @@
 using System;
 using System.Drawing;
-using Dalledor;
-using Dalledor.Localization;
-using Dalledor.Localization.WinForms;
-using Dalledor.Setup;
+using Mallenom;
+using Mallenom.Localization;
+using Mallenom.Localization.WinForms;
+using Mallenom.Setup;
 using Recar2.Core;
 using Recar2.Core.UI;
 

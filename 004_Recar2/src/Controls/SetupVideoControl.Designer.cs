@@ -3,10 +3,10 @@ namespace Recar2.Controls
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
     using System.Windows.Forms;
-    using Dalledor;
-    using Dalledor.Localization;
-    using Dalledor.Localization.WinForms;
-    using Dalledor.Setup;
+    using Mallenom;
+    using Mallenom.Localization;
+    using Mallenom.Localization.WinForms;
+    using Mallenom.Setup;
 
     internal class SetupVideoControl : CommonSetupControl
     {

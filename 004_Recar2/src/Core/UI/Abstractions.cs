@@ -1,13 +1,8 @@
 using System;
 using System.Drawing;
-using Dalledor;
-using Dalledor.Imaging;
-using Dalledor.Video;
-using Dalledor.Video.Ffmpeg;
-using Dalledor.Video.Ipconf;
-using Recar2.Core.Channels;
-using Recar2.Decisions;
-using Recar2.Motion;
+using Mallenom;
+using Mallenom.Imaging;
+using Mallenom.Video;
 
 namespace Recar2.Core.UI
 {

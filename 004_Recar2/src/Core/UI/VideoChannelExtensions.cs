@@ -8,7 +8,7 @@ using Mallenom;
 using Mallenom.Drawing;
 using Mallenom.Imaging;
 using Mallenom.Setup;
-using Mallenom.Verify;
+using static Mallenom.Verify;
 using Mallenom.Video;
 using Mallenom.Localization;
 using Mallenom.Video.IPConfig.WinForms;

@@ -9,7 +9,7 @@ using Mallenom.Localization;
 using Mallenom.Localization.WinForms;
 using Mallenom.Setup;
 using Mallenom.Video;
-using Mallenom.Verify;
+using static Mallenom.Verify;
 using Recar2.Core;
 
 namespace Recar2.Core.FramePresets.UI

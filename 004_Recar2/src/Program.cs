@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+using Recar2.Core;
+using Recar2.Core.Forms;
+using Recar2.Core.UI;
+
+namespace Recar2
+{
+    internal static class Program
+    {
+        /// <summary>Opens the main window on the kernel whose channels Channels.xml names.</summary>
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            using (var kernel = new Kernel(new KernelInitializationParameters()))
+            {
+                Application.Run(new MultiVideoForm(kernel, new KernelUIConfiguration(), kernel.VideoChannels[0].Id));
+            }
+        }
+    }
+}
