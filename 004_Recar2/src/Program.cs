@@ -1,8 +1,11 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Recar2.Core;
 using Recar2.Core.Forms;
 using Recar2.Core.UI;
+
+[assembly: InternalsVisibleTo("Recar2.Tests")]
 
 namespace Recar2
 {

@@ -60,12 +60,12 @@ namespace Recar2.Core.UI
             set => Image.FPSVisible = value;
         }
 
-        public bool ShowChannelName { get; set; }
+        public bool ShowChannelName { get; set; } = true;
         public bool ShowContextMenu { get; set; }
         public bool ShowDecisionInfo { get; set; }
         public bool ShowMotionData { get; set; }
         public bool ShowRecognitionStage { get; set; }
-        public bool ShowRecognizedNumber { get; set; }
+        public bool ShowRecognizedNumber { get; set; } = true;
         public bool ShowBlockedNumber { get; set; }
         public bool ShowImageContrast { get; set; }
         public Rectangle ImageContrastBounds { get; set; }

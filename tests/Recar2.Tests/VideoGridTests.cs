@@ -1,0 +1,101 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Mallenom.Imaging;
+using Recar2.Core;
+using Recar2.Core.Forms;
+using Recar2.Core.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Recar2.Tests
+{
+    public sealed class VideoGridTests : IDisposable
+    {
+        private readonly string _channelsFile = Path.GetTempFileName();
+        private readonly Kernel _kernel;
+        private readonly MultiVideoForm _form;
+
+        public VideoGridTests()
+        {
+            // Three channels of different frame sizes: the grid gets 2x2 slots, the last one has no channel.
+            File.WriteAllText(_channelsFile, @"<Channels>
+  <Channel Id='0' Name='A' Source='TestPattern' Width='160' Height='90' FrameRate='20' />
+  <Channel Id='1' Name='B' Source='TestPattern' Width='200' Height='100' FrameRate='20' />
+  <Channel Id='2' Name='C' Source='TestPattern' Width='240' Height='120' FrameRate='20' />
+</Channels>");
+            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
+            _form = new MultiVideoForm(_kernel, new KernelUIConfiguration(), 0);
+            _form.Show();
+        }
+
+        public void Dispose()
+        {
+            _form.Dispose();
+            _kernel.Dispose();
+            File.Delete(_channelsFile);
+        }
+
+        private ExtFrameImage[] SlotImages => _form.VideoControl.Slots.Select(s => (ExtFrameImage) s.Control).ToArray();
+
+        private static void PumpUntil(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void EverySlotShowsTheLiveFramesOfItsOwnChannel()
+        {
+            var images = SlotImages;
+            Assert.Equal(4, images.Length);
+
+            PumpUntil(() => images.Take(3).All(i => i.FrameCount > 2));
+
+            foreach (var image in images.Take(3))
+                Assert.Equal(_kernel.GetChannel(image.ChannelId).LastFrameSize, image.FrameSize);
+            Assert.Equal(0, images[3].FrameCount);
+        }
+
+        [Fact]
+        public void SlotsAddedToTheGridGetTheirChannelsVideo()
+        {
+            _form.VideoControl.GridSize = 1;
+            _form.VideoControl.GridSize = 2;
+            var images = SlotImages;
+
+            PumpUntil(() => images.Take(3).All(i => i.FrameCount > 2));
+        }
+
+        [Fact]
+        public void ProcessingButtonStartsAndStopsTheKernel()
+        {
+            var toolStrip = (ToolStrip) _form.VideoControl.Controls["videoGridToolStrip"];
+            var button = toolStrip.Items["processingButton"];
+            Assert.Equal(KernelState.Stopped, _kernel.State);
+            _kernel.GetChannel(2).SurveillanceOnly = true;
+
+            button.PerformClick();
+            PumpUntil(() => _form.VideoControl.IsProcessing);
+            Assert.Equal(KernelState.Running, _kernel.State);
+            PumpUntil(() => _kernel.VideoChannels.Take(2).All(c => c.ProcessedFrames > 0));
+            Assert.Equal(0, _kernel.GetChannel(2).ProcessedFrames);
+
+            button.PerformClick();
+            PumpUntil(() => !_form.VideoControl.IsProcessing);
+            Assert.Equal(KernelState.Stopped, _kernel.State);
+            var processed = _kernel.VideoChannels[0].ProcessedFrames;
+            Thread.Sleep(200);
+            Assert.Equal(processed, _kernel.VideoChannels[0].ProcessedFrames);
+        }
+    }
+}
