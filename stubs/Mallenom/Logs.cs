@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace Mallenom.Diagnostics.Logs
@@ -44,6 +45,7 @@ namespace Mallenom.Diagnostics.Logs
         public static ILog GetLog(string name) => new Log(name);
 
         /// <summary>Returns the log named after the class that calls it.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ILog GetCurrentClassLog() => GetLog(new StackFrame(1).GetMethod()?.DeclaringType?.Name);
 
         public static LogEntry[] GetEntries()

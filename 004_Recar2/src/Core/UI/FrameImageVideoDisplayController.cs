@@ -24,6 +24,9 @@ namespace Recar2.Core.UI
             Image = image;
             _configuration = configuration;
             Image.FPSVisible = true;
+
+            // A closed window disposes its images; their frames then stop being delivered.
+            Image.Disposed += (sender, args) => Dispose();
         }
 
         public event EventHandler VideoChannelChanged;
