@@ -19,7 +19,7 @@ namespace Recar2.Core
         OffLine
     }
 
-    public interface IVideoChannel
+    public partial interface IVideoChannel
     {
         int Id { get; }
         string ChannelName { get; }
@@ -50,7 +50,7 @@ namespace Recar2.Core
     /// frame size, and while processing runs (and the channel is not surveillance only) hands each
     /// frame to the plate reader.
     /// </summary>
-    public sealed class VideoChannel : IVideoChannel, IDisposable
+    public sealed partial class VideoChannel : IVideoChannel, IDisposable
     {
         private readonly IDisposable _subscription;
         private readonly PlateReader _plateReader = new PlateReader();
@@ -103,7 +103,7 @@ namespace Recar2.Core
                 }
             }
             VideoStreams.LiveImages.Publish(frame, metadata);
-            VideoStreams.TransformedImages.Publish(frame, metadata);
+            VideoStreams.TransformedImages.Publish(Transform(frame), metadata);
         }
 
         public void Dispose()

@@ -4,7 +4,7 @@ namespace Recar2.Core.UI
     /// The user interface settings shared by the kernel's windows; the setup dialogs of later
     /// issues add theirs here.
     /// </summary>
-    public sealed class KernelUIConfiguration
+    public sealed partial class KernelUIConfiguration
     {
     }
 }
