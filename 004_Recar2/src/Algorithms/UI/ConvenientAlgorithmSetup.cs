@@ -67,7 +67,7 @@ namespace Recar2.Algorithms.UI
             _context = context;
 
             Text = Locale.Current.GetString(Scope + "Title", "Recognition zone and plate size") + " " + context.ChannelName;
-            Size = new Size(760, 460);
+            Size = new Size(820, 460);
 
             var top = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true, WrapContents = false };
             top.Controls.Add(new Label { Text = Locale.Current.GetString(Scope + "Preview", "Preview"), AutoSize = true, Margin = new Padding(3, 7, 3, 0) });
@@ -83,7 +83,7 @@ namespace Recar2.Algorithms.UI
                 top.Controls.Add(SuspendBox);
             }
 
-            var side = new TableLayoutPanel { Dock = DockStyle.Right, Width = 200, ColumnCount = 2, Padding = new Padding(6) };
+            var side = new TableLayoutPanel { Dock = DockStyle.Right, Width = 260, ColumnCount = 2, Padding = new Padding(6) };
             MinWidthBox = AddNumber(side, "MinPlateWidth", "Smallest plate, px", "minWidthBox", 1, 4000);
             MaxWidthBox = AddNumber(side, "MaxPlateWidth", "Largest plate, px", "maxWidthBox", 1, 4000);
             int frameWidth = Math.Max(1, context.VideoResolutionInfo?.Width ?? 0), frameHeight = Math.Max(1, context.VideoResolutionInfo?.Height ?? 0);
@@ -97,7 +97,7 @@ namespace Recar2.Algorithms.UI
             // The zone's numbers are for advanced users; everyone else drags the zone on the picture.
             foreach (var box in AreaBoxes)
             {
-                box.Visible = side.GetControlFromPosition(0, side.GetRow(box)).Visible = context.IsAdvanced;
+                box.Visible = ((Control) box.Tag).Visible = context.IsAdvanced;
                 box.ValueChanged += (s, e) => { if (!_showingArea) SetArea(AreaFromBoxes()); };
             }
             var whole = new Button { Name = "wholeFrameButton", AutoSize = true, Text = Locale.Current.GetString(Scope + "WholeFrame", "Whole frame") };
@@ -162,8 +162,9 @@ namespace Recar2.Algorithms.UI
 
         private NumericUpDown AddNumber(TableLayoutPanel panel, string labelId, string labelText, string name, int min, int max)
         {
-            panel.Controls.Add(new Label { Text = Locale.Current.GetString(Scope + labelId, labelText), AutoSize = true, Margin = new Padding(3, 6, 3, 0) });
-            var box = new NumericUpDown { Name = name, Minimum = min, Maximum = max, Width = 70 };
+            var label = new Label { Text = Locale.Current.GetString(Scope + labelId, labelText), AutoSize = true, Margin = new Padding(3, 6, 3, 0) };
+            var box = new NumericUpDown { Name = name, Minimum = min, Maximum = max, Width = 70, Tag = label };
+            panel.Controls.Add(label);
             panel.Controls.Add(box);
             return box;
         }
