@@ -14,10 +14,10 @@ namespace Mallenom.Framework
     }
 
     /// <summary>Holds a shared value.</summary>
-    public sealed class Reference<T> : IReadOnlyReference<T>
+    public sealed partial class Reference<T> : IReadOnlyReference<T>
     {
         public Reference(T value) => Value = value;
 
-        public T Value { get; }
+        public T Value { get; private set; }
     }
 }

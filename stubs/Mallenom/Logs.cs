@@ -77,13 +77,13 @@ namespace Mallenom.Diagnostics.Logs
     }
 
     /// <summary>Lists the log entries, the newest at the bottom.</summary>
-    public class LogView : ListBox
+    public partial class LogView : ListBox
     {
         public LogView()
         {
             IntegralHeight = false;
             HorizontalScrollbar = true;
-            foreach (var entry in LogManager.GetEntries()) Items.Add(entry);
+            foreach (var entry in LogManager.GetEntries()) if (Accepts(entry)) Items.Add(entry);
             LogManager.EntryAdded += OnEntryAdded;
         }
 
@@ -95,6 +95,7 @@ namespace Mallenom.Diagnostics.Logs
                 if (IsHandleCreated) BeginInvoke(new Action<LogEntry>(OnEntryAdded), entry);
                 return;
             }
+            if (!Accepts(entry)) return;
             Items.Add(entry);
             TopIndex = Items.Count - 1;
         }

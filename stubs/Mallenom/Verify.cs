@@ -11,7 +11,7 @@ namespace Mallenom
     }
 
     /// <summary>Checks that throw when a caller breaks a rule.</summary>
-    public static class Verify
+    public static partial class Verify
     {
         /// <summary>Argument checks: the parameter name is optional.</summary>
         public static class Argument

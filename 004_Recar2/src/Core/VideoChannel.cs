@@ -19,7 +19,7 @@ namespace Recar2.Core
         OffLine
     }
 
-    public interface IVideoChannel
+    public partial interface IVideoChannel
     {
         int Id { get; }
         string ChannelName { get; }
@@ -50,7 +50,7 @@ namespace Recar2.Core
     /// frame size, and while processing runs (and the channel is not surveillance only) hands each
     /// frame to the plate reader.
     /// </summary>
-    public sealed class VideoChannel : IVideoChannel, IDisposable
+    public sealed partial class VideoChannel : IVideoChannel, IDisposable
     {
         private readonly IDisposable _subscription;
         private readonly PlateReader _plateReader = new PlateReader();
@@ -65,7 +65,7 @@ namespace Recar2.Core
             ChannelName = channelName;
             Intended = intended;
             ImageSource = imageSource;
-            Log = LogManager.GetLog(channelName);
+            Log = LogManager.GetLog(LogNameOf(id));
             _subscription = imageSource?.Images.Subscribe(OnFrameReceived);
         }
 
@@ -97,6 +97,7 @@ namespace Recar2.Core
             {
                 if (IsDisposed) return;
                 _lastFrameSize = frame.Value.Size;
+                FpsCounter.Increment();
                 if (_processing && !SurveillanceOnly)
                 {
                     _plateReader.Read(frame.Value);
