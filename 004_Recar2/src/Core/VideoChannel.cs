@@ -104,7 +104,7 @@ namespace Recar2.Core
                 }
             }
             VideoStreams.LiveImages.Publish(frame, metadata);
-            VideoStreams.TransformedImages.Publish(frame, metadata);
+            VideoStreams.TransformedImages.Publish(Transform(frame), metadata);
         }
 
         public void Dispose()
