@@ -65,7 +65,7 @@ namespace Recar2.Core
             ChannelName = channelName;
             Intended = intended;
             ImageSource = imageSource;
-            Log = LogManager.GetLog(channelName);
+            Log = LogManager.GetLog(LogNameOf(id));
             _subscription = imageSource?.Images.Subscribe(OnFrameReceived);
         }
 
@@ -97,6 +97,7 @@ namespace Recar2.Core
             {
                 if (IsDisposed) return;
                 _lastFrameSize = frame.Value.Size;
+                FpsCounter.Increment();
                 if (_processing && !SurveillanceOnly)
                 {
                     _plateReader.Read(frame.Value);
