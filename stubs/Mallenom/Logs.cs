@@ -35,7 +35,7 @@ namespace Mallenom.Diagnostics.Logs
     }
 
     /// <summary>Hands out named logs; every entry is kept (the newest 1000) and announced to the log views.</summary>
-    public static class LogManager
+    public static partial class LogManager
     {
         private const int MaxEntries = 1000;
         private static readonly List<LogEntry> _entries = new List<LogEntry>();

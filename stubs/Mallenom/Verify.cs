@@ -14,7 +14,7 @@ namespace Mallenom
     public static partial class Verify
     {
         /// <summary>Argument checks: the parameter name is optional.</summary>
-        public static class Argument
+        public static partial class Argument
         {
             public static void IsNotNull(object value, string parameterName = null)
             {
