@@ -69,7 +69,7 @@ namespace Mallenom.Imaging
     }
 
     /// <summary>Shows the newest frame it was given, zoomed to fit and centred, optionally with its frame rate.</summary>
-    public class FrameImage : Control
+    public partial class FrameImage : Control
     {
         private readonly object _sync = new object();
         private readonly Stopwatch _fpsWatch = Stopwatch.StartNew();
@@ -87,9 +87,6 @@ namespace Mallenom.Imaging
         }
 
         public int MarkerSize { get; set; }
-
-        /// <summary>Whether the frame rate is drawn in the top left corner.</summary>
-        public bool FPSVisible { get; set; }
 
         /// <summary>Size of the newest frame; empty until one arrives.</summary>
         public Size FrameSize { get; private set; }
@@ -162,7 +159,7 @@ namespace Mallenom.Imaging
                 g.InterpolationMode = InterpolationMode.Bilinear;
                 g.DrawImage(_bitmap, new Rectangle((ClientSize.Width - size.Width) / 2, (ClientSize.Height - size.Height) / 2, size.Width, size.Height));
             }
-            if (FPSVisible && _bitmap != null)
+            if (FPSVisible && _bitmap != null && Widget == null)
             {
                 var text = $"{_fps:0.0} fps";
                 var size = g.MeasureString(text, Font);

@@ -9,7 +9,7 @@ using Mallenom.Imaging;
 
 namespace Mallenom.Video
 {
-    public sealed class TestPatternImageSource : IImageSource
+    public sealed partial class TestPatternImageSource : IImageSource
     {
         private static readonly Color[] Bars =
             { Color.White, Color.Yellow, Color.Cyan, Color.Lime, Color.Magenta, Color.Red, Color.Blue, Color.Black };
@@ -32,6 +32,7 @@ namespace Mallenom.Video
             _labelImage = RenderLabel(label, Math.Max(8, height / 14));
             var period = (int) Math.Max(1, 1000 / frameRate);
             _timer = new Timer(_ => ProduceFrame(), null, 0, period);
+            _frameRate = frameRate;
         }
 
         public IImageSourceImages Images => _images;

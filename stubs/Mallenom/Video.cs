@@ -8,7 +8,7 @@ using Mallenom.Imaging;
 namespace Mallenom.Video
 {
     /// <summary>A device or file that produces frames.</summary>
-    public interface IImageSource : IDisposable
+    public partial interface IImageSource : IDisposable
     {
         IImageSourceImages Images { get; }
     }

@@ -125,6 +125,12 @@ namespace Recar2.Core
                         (int?) channel.Attribute("Width") ?? 640,
                         (int?) channel.Attribute("Height") ?? 360,
                         double.Parse((string) channel.Attribute("FrameRate") ?? "10", CultureInfo.InvariantCulture));
+                case "Preset":
+                    // A test pattern camera taking its frames in turns of presets.
+                    return new FramePresets.PresetImageSource<TestPatternImageSource>(new TestPatternImageSource(ImageDataAllocator, name,
+                        (int?) channel.Attribute("Width") ?? 640,
+                        (int?) channel.Attribute("Height") ?? 360,
+                        double.Parse((string) channel.Attribute("FrameRate") ?? "10", CultureInfo.InvariantCulture)));
                 default:
                     throw new InvalidDataException($"Unknown image source '{source}' in channel {name}.");
             }

@@ -10,7 +10,7 @@ namespace Recar2.Core.UI
     /// Shows the live video of the bound channel in a <see cref="FrameImage"/> and keeps the
     /// display options of that image.
     /// </summary>
-    public sealed class FrameImageVideoDisplayController : IVideoDisplayController, IDisposable
+    public sealed partial class FrameImageVideoDisplayController : IVideoDisplayController, IDisposable
     {
         private readonly KernelUIConfiguration _configuration;
         private IVideoChannel _videoChannel;
@@ -24,6 +24,7 @@ namespace Recar2.Core.UI
             Image = image;
             _configuration = configuration;
             Image.FPSVisible = true;
+            AttachOverlays();
 
             // A closed window disposes its images; their frames then stop being delivered.
             Image.Disposed += (sender, args) => Dispose();
@@ -54,6 +55,7 @@ namespace Recar2.Core.UI
                 if (_showVideoStream == value) return;
                 _showVideoStream = value;
                 Resubscribe();
+                VideoDisabledMessage.IsVisible = !value;
             }
         }
 
@@ -63,16 +65,16 @@ namespace Recar2.Core.UI
             set => Image.FPSVisible = value;
         }
 
-        public bool ShowChannelName { get; set; } = true;
+        public bool ShowChannelName { get => Overlays.VideoChannelName.IsVisible; set => Overlays.VideoChannelName.IsVisible = value; }
         public bool ShowContextMenu { get; set; }
-        public bool ShowDecisionInfo { get; set; }
-        public bool ShowMotionData { get; set; }
-        public bool ShowRecognitionStage { get; set; }
-        public bool ShowRecognizedNumber { get; set; } = true;
+        public bool ShowDecisionInfo { get => Overlays.DecisionInfo.IsVisible; set => Overlays.DecisionInfo.IsVisible = value; }
+        public bool ShowMotionData { get => Overlays.MotionGraph.IsVisible; set => Overlays.MotionGraph.IsVisible = value; }
+        public bool ShowRecognitionStage { get => Overlays.VideoChannelStatus.IsVisible; set => Overlays.VideoChannelStatus.IsVisible = value; }
+        public bool ShowRecognizedNumber { get => Overlays.PlateImage.IsVisible; set => Overlays.PlateImage.IsVisible = value; }
         public bool ShowBlockedNumber { get; set; }
         public bool ShowImageContrast { get; set; }
         public Rectangle ImageContrastBounds { get; set; }
-        public OverlayVisibility VideoSourceWidgetsVisibility { get; set; } = OverlayVisibility.OnHover;
+        public OverlayVisibility VideoSourceWidgetsVisibility { get => Overlays.VideoSourceWidgetsVisibility; set => Overlays.VideoSourceWidgetsVisibility = value; }
 
         /// <summary>No IP camera controls are shown yet, so a double click keeps its default behavior.</summary>
         public bool ShouldProcessDoubleClick(Point location) => false;
@@ -81,6 +83,7 @@ namespace Recar2.Core.UI
         {
             _subscription?.Dispose();
             _subscription = null;
+            DetachOverlays();
         }
 
         private void Resubscribe()
