@@ -69,7 +69,7 @@ namespace Mallenom.Imaging
     }
 
     /// <summary>Shows the newest frame it was given, zoomed to fit and centred, optionally with its frame rate.</summary>
-    public class FrameImage : Control
+    public partial class FrameImage : Control
     {
         private readonly object _sync = new object();
         private readonly Stopwatch _fpsWatch = Stopwatch.StartNew();
@@ -159,7 +159,7 @@ namespace Mallenom.Imaging
             {
                 var scale = Math.Min((float) ClientSize.Width / _bitmap.Width, (float) ClientSize.Height / _bitmap.Height);
                 var size = new Size((int) (_bitmap.Width * scale), (int) (_bitmap.Height * scale));
-                g.InterpolationMode = InterpolationMode.Bilinear;
+                g.InterpolationMode = FastDraw ? InterpolationMode.NearestNeighbor : InterpolationMode.Bilinear;
                 g.DrawImage(_bitmap, new Rectangle((ClientSize.Width - size.Width) / 2, (ClientSize.Height - size.Height) / 2, size.Width, size.Height));
             }
             if (FPSVisible && _bitmap != null)
