@@ -156,7 +156,7 @@ namespace Mallenom.Imaging
             {
                 var scale = Math.Min((float) ClientSize.Width / _bitmap.Width, (float) ClientSize.Height / _bitmap.Height);
                 var size = new Size((int) (_bitmap.Width * scale), (int) (_bitmap.Height * scale));
-                g.InterpolationMode = InterpolationMode.Bilinear;
+                g.InterpolationMode = FastDraw ? InterpolationMode.NearestNeighbor : InterpolationMode.Bilinear;
                 g.DrawImage(_bitmap, new Rectangle((ClientSize.Width - size.Width) / 2, (ClientSize.Height - size.Height) / 2, size.Width, size.Height));
             }
             if (FPSVisible && _bitmap != null && Widget == null)
