@@ -23,7 +23,7 @@ using Recar2.UI;
 
 namespace Recar2.Controls
 {
-    internal class MotionDetectionSetup : CommonSetupControl
+    internal partial class MotionDetectionSetup : CommonSetupControl
     {
         private static readonly ILog Log = LogManager.GetCurrentClassLog();
         private readonly CompositeAlgorithm _compositeAlg;

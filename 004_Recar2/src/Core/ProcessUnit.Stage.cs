@@ -5,7 +5,11 @@ namespace Recar2.Core
     {
         private readonly VideoChannel _channel;
 
-        internal ProcessUnit(VideoChannel channel) => _channel = channel;
+        internal ProcessUnit(VideoChannel channel)
+        {
+            _channel = channel;
+            _frames = channel.VideoStreams.Transformed.Subscribe(OnFrameReceived);
+        }
 
         /// <summary>Whether the channel's frames go to the plate reader now.</summary>
         public bool IsStarted => _channel.IsProcessing && !_channel.SurveillanceOnly;
@@ -21,9 +25,9 @@ namespace Recar2.Core
     {
         private ProcessUnit _processUnit;
 
-        /// <summary>The recognition of the channel's frames; only channels meant for recognition have one.</summary>
+        /// <summary>The recognition of the channel's frames; every channel but an off-line one has one.</summary>
         public ProcessUnit ProcessUnit =>
-            Intended == ChannelIntend.Recognize || Intended == ChannelIntend.Both ? _processUnit ?? (_processUnit = new ProcessUnit(this)) : null;
+            Intended != ChannelIntend.OffLine ? _processUnit ?? (_processUnit = new ProcessUnit(this)) : null;
 
         internal bool IsProcessing => _processing;
     }
