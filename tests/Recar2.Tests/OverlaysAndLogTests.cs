@@ -122,6 +122,26 @@ namespace Recar2.Tests
         }
 
         [Fact]
+        public void AnExtraVideoWindowShowsItsChannelAndClosingItLeavesTheOthersRunning()
+        {
+            using (var main = new MultiVideoForm(_kernel, new KernelUIConfiguration(), 0))
+            {
+                main.Show();
+                var extra = new MultiVideoForm(_kernel, new KernelUIConfiguration(), 1);
+                extra.Show();
+                var slot = (ExtFrameImage) extra.VideoControl.SelectedSlot.Control;
+                Assert.Equal(1, slot.ChannelId);
+                PumpUntil(() => slot.FrameCount > 2 && slot.FrameSize == _kernel.GetChannel(1).LastFrameSize);
+
+                extra.Close();
+                var image = (ExtFrameImage) main.VideoControl.Slots[1].Control;
+                var count = image.FrameCount;
+                PumpUntil(() => image.FrameCount > count + 2);
+                Assert.True(extra.IsDisposed);
+            }
+        }
+
+        [Fact]
         public void ChannelLogWindowListsOnlyThatChannelsEntries()
         {
             var yard = _kernel.GetChannel(1);
