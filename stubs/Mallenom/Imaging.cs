@@ -12,7 +12,7 @@ using Mallenom.Framework;
 namespace Mallenom.Imaging
 {
     /// <summary>The pixels of one frame, 32 bits per pixel (ARGB), rows one after another.</summary>
-    public sealed class ImageData
+    public sealed partial class ImageData
     {
         public ImageData(int width, int height)
         {

@@ -125,7 +125,7 @@ namespace Mallenom.Widgets
     }
 
     /// <summary>How a widget follows its parent's size: docked, or anchored to some of its edges.</summary>
-    public sealed class WidgetLayout
+    public sealed partial class WidgetLayout
     {
         public DockStyle Dock { get; set; }
         public AnchorStyles Anchor { get; set; } = AnchorStyles.Top | AnchorStyles.Left;
@@ -142,7 +142,7 @@ namespace Mallenom.Widgets
         {
             item.SetParent(_owner);
             base.InsertItem(index, item);
-            if (item.Layout?.Dock == DockStyle.Fill) item.Bounds = new Rectangle(Point.Empty, _owner.Size);
+            if ((item.Layout?.Dock ?? DockStyle.None) != DockStyle.None) item.Bounds = Widget.DockedBounds(item.Layout, item.Bounds, _owner.Size);
             _owner.Invalidate();
         }
 
@@ -159,7 +159,7 @@ namespace Mallenom.Widgets
     /// moves and stretches the children by their layout: Fill takes the whole area, an anchored
     /// edge keeps its distance to the parent's edge.
     /// </summary>
-    public class Widget
+    public partial class Widget
     {
         private Widget _parent;
         private Rectangle _bounds;
@@ -327,9 +327,9 @@ namespace Mallenom.Widgets
             foreach (var child in _children)
             {
                 var layout = child.Layout ?? new WidgetLayout();
-                if (layout.Dock == DockStyle.Fill)
+                if (layout.Dock != DockStyle.None)
                 {
-                    child.Bounds = new Rectangle(Point.Empty, newSize);
+                    child.Bounds = DockedBounds(layout, child._bounds, newSize);
                     continue;
                 }
                 var b = child._bounds;

@@ -6,6 +6,7 @@ namespace Recar2.Onvif
 	public enum DeviceNodeState
 	{
 		Unknown,
+		None = Unknown,
 		Updating,
 		Error,
 		AuthorizationRequired,
