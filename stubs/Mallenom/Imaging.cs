@@ -88,9 +88,6 @@ namespace Mallenom.Imaging
 
         public int MarkerSize { get; set; }
 
-        /// <summary>Whether the frame rate is drawn in the top left corner.</summary>
-        public bool FPSVisible { get; set; }
-
         /// <summary>Size of the newest frame; empty until one arrives.</summary>
         public Size FrameSize { get; private set; }
 
@@ -162,7 +159,7 @@ namespace Mallenom.Imaging
                 g.InterpolationMode = FastDraw ? InterpolationMode.NearestNeighbor : InterpolationMode.Bilinear;
                 g.DrawImage(_bitmap, new Rectangle((ClientSize.Width - size.Width) / 2, (ClientSize.Height - size.Height) / 2, size.Width, size.Height));
             }
-            if (FPSVisible && _bitmap != null)
+            if (FPSVisible && _bitmap != null && Widget == null)
             {
                 var text = $"{_fps:0.0} fps";
                 var size = g.MeasureString(text, Font);
