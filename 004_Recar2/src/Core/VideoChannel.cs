@@ -98,7 +98,7 @@ namespace Recar2.Core
                 if (IsDisposed) return;
                 _lastFrameSize = frame.Value.Size;
                 FpsCounter.Increment();
-                if (_processing && !SurveillanceOnly)
+                if (_processing && !SurveillanceOnly && TakeFrameForProcessing())
                 {
                     _plateReader.Read(frame.Value);
                 }
