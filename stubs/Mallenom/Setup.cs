@@ -56,6 +56,7 @@ namespace Mallenom.Setup
             ShowInTaskbar = false;
             MinimizeBox = false;
             var pages = _setupControls.Cast<Control>().ToArray();
+            var size = pages.Aggregate(new Size(300, 200), (s, p) => new Size(Math.Max(s.Width, p.Width), Math.Max(s.Height, p.Height)));
             Control content;
             if (pages.Length == 1)
             {
@@ -75,7 +76,6 @@ namespace Mallenom.Setup
                 content = tabs;
             }
             content.Dock = DockStyle.Fill;
-            var size = pages.Aggregate(new Size(300, 200), (s, p) => new Size(Math.Max(s.Width, p.Width), Math.Max(s.Height, p.Height)));
             ClientSize = new Size(size.Width + 16, size.Height + 80);
 
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
