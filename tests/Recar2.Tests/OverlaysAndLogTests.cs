@@ -83,7 +83,7 @@ namespace Recar2.Tests
             {
                 _kernel.StartAsync().Wait();
                 new FrameImageVideoDisplayControllerConfiguration { ShowRecognitionStage = true }.ApplyTo(controller);
-                PumpUntil(() => _kernel.GetChannel(0).ProcessedFrames > 0);
+                PumpUntil(() => _kernel.GetChannel(0).ProcessUnit.BestAverageStage == ProcessUnitStage.PlateSearch);
                 using (var before = Render(controller.Image))
                     Assert.True(Any(before, new Rectangle(160, 150, 160, 50), IsStageBar));
 

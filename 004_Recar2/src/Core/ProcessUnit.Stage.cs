@@ -15,10 +15,11 @@ namespace Recar2.Core
         public bool IsStarted => _channel.IsProcessing && !_channel.SurveillanceOnly;
 
         /// <summary>
-        /// The furthest stage the recent frames reached: the plate reader looks for plates on every
-        /// frame it gets (the stand-in never finds one).
+        /// The furthest stage the recent frames reached: on a frame with motion the plate reader
+        /// looks for plates (the stand-in never finds one); without motion the frame stops there.
         /// </summary>
-        public ProcessUnitStage BestAverageStage => _channel.ProcessedFrames > 0 ? ProcessUnitStage.PlateSearch : ProcessUnitStage.Unknown;
+        public ProcessUnitStage BestAverageStage =>
+            _channel.ProcessedFrames == 0 ? ProcessUnitStage.Unknown : IsMotion ? ProcessUnitStage.PlateSearch : ProcessUnitStage.NoMotion;
     }
 
     public sealed partial class VideoChannel
