@@ -10,7 +10,9 @@ using Recar2.Core.Forms;
 using Recar2.Core.UI;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// One collection on one dedicated thread: Mono resumes every Windows Forms await on the thread that
+// made the first control, so the tests must all run there.
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerAssembly, MaxParallelThreads = 1)]
 
 namespace Recar2.Tests
 {

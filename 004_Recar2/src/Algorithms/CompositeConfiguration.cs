@@ -129,6 +129,9 @@ namespace Recar2.Algorithms
         public static VehicleDetectionAlgorithmParameters Defaults { get; } = new(1, 2, 5, 2, 5, 0.85);
     }
 
+    /// <summary>The vehicle type classifier has no parameters of its own yet.</summary>
+    public sealed record VehicleTypeClassifierParameters;
+
     /// <summary>
     /// The configuration of the recognition phases of a process unit; the preset names the plate
     /// templates it was made for.
@@ -148,6 +151,7 @@ namespace Recar2.Algorithms
         public ModifiableObject<DecisionAlgParameters> DecisionAlgConfiguration { get; } = new(DecisionAlgParameters.Defaults);
         public ModifiableObject<RecogStencilAlgParameters> RecogStencilAlgConfiguration { get; } = new(RecogStencilAlgParameters.Defaults);
         public ModifiableObject<KnownPlatesAlgorithmParameters> KnownPlatesAlgorithmConfiguration { get; } = new(KnownPlatesAlgorithmParameters.Defaults);
+        public ModifiableObject<VehicleTypeClassifierParameters> VehicleTypeClassificationPhaseConfiguration { get; } = new(new VehicleTypeClassifierParameters());
         public ConvenientAlgorithmConfiguration ConvenientAlgorithmConfiguration { get; } = new();
         public PlateRecognitionPhaseConfiguration PlateRecognitionPhaseConfiguration { get; } = new();
         public SpeedControlConfiguration SpeedControlConfiguration { get; } = new();

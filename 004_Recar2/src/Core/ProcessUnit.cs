@@ -3,6 +3,7 @@ using Mallenom.Framework;
 using Mallenom.Imaging;
 using Mallenom.Setup;
 using Recar2.Algorithms;
+using Recar2.Controls;
 using Recar2.Core.VehicleDetection;
 
 namespace Recar2.Core
@@ -40,7 +41,7 @@ namespace Recar2.Core
         /// <summary>The process unit's own setup pages.</summary>
         public IEnumerable<ISetupControl> GetSetupControls(bool isAdvanced)
         {
-            yield break;
+            yield return new AdditionalClassificationSetupControl(Configuration);
         }
 
         /// <summary>The setup pages of the unit's video processing.</summary>

@@ -41,10 +41,10 @@ namespace Recar2.Algorithms.UI
             _renderer = new MotionDetectionAlgGraphRenderer((MotionDetectionAlg) _algorithm.PhasesProvider.MotionDetectionPhase, 255);
 
             Text = Locale.Current.GetString(Scope + "Title", "Motion detection");
-            Size = new Size(600, 400);
-            var table = new TableLayoutPanel { Dock = DockStyle.Left, Width = 250, ColumnCount = 2, AutoScroll = true };
+            Size = new Size(520, 360);
+            var table = new Panel { Dock = DockStyle.Left, Width = 250 };
             KM = AddBox(table, nameof(KM), "Brightness difference", 0, 255, 0);
-            SpecialPointThresholdAddition = AddBox(table, nameof(SpecialPointThresholdAddition), "Extra difference to start", 0, 255, 0);
+            SpecialPointThresholdAddition = AddBox(table, nameof(SpecialPointThresholdAddition), "Extra to start", 0, 255, 0);
             AM = AddBox(table, nameof(AM), "Background rate", 0, 1, 2);
             AMotion = AddBox(table, nameof(AMotion), "Smoothing weight", 0, 1, 2);
             InertiaCoefficient = AddBox(table, nameof(InertiaCoefficient), "Inertia", 0, 1, 2);
@@ -110,11 +110,12 @@ namespace Recar2.Algorithms.UI
             _preview.Parameters = GetParameters();
         }
 
-        private NumericUpDown AddBox(TableLayoutPanel table, string name, string text, decimal minimum, decimal maximum, int decimals)
+        private NumericUpDown AddBox(Panel table, string name, string text, decimal minimum, decimal maximum, int decimals)
         {
+            var top = 6 + table.Controls.Count / 2 * 30;
             var box = new NumericUpDown
             {
-                Name = name, Minimum = minimum, Maximum = maximum, DecimalPlaces = decimals, Width = 70,
+                Name = name, Minimum = minimum, Maximum = maximum, DecimalPlaces = decimals, Width = 70, Location = new Point(172, top),
                 Increment = decimals == 0 ? 1 : 1m / (decimal) Math.Pow(10, decimals)
             };
             box.ValueChanged += (s, e) =>
@@ -123,7 +124,7 @@ namespace Recar2.Algorithms.UI
                 _preview.Parameters = GetParameters();
                 Modify();
             };
-            table.Controls.Add(new Label { Text = Locale.Current.GetString(Scope + name, text), AutoSize = true, Anchor = AnchorStyles.Left });
+            table.Controls.Add(new Label { Text = Locale.Current.GetString(Scope + name, text), AutoSize = true, Location = new Point(3, top + 3) });
             table.Controls.Add(box);
             return box;
         }
