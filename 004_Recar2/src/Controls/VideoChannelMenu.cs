@@ -12,13 +12,8 @@ using Recar2.Algorithms;
 using Recar2.Algorithms.UI;
 using Recar2.Core;
 using Recar2.Core.UI;
-using Recar2.Core.UI.Dialogs;
 using Recar2.Decisions;
-using Recar2.Events;
-using Recar2.Motion;
-using Recar2.SpecialTransport;
 using Recar2.UI.Dialogs;
-using Recar2.VehicleType;
 
 namespace Recar2.Controls
 {

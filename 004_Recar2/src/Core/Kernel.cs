@@ -56,6 +56,7 @@ namespace Recar2.Core
                 var name = (string) element.Attribute("Name") ?? $"Channel {id}";
                 var intended = (ChannelIntend) Enum.Parse(typeof(ChannelIntend), (string) element.Attribute("Intended") ?? nameof(ChannelIntend.Capture));
                 _channels.Add(new VideoChannel(this, id, name, intended, CreateImageSource(element, name)));
+                _channels[_channels.Count - 1].DecisionModifiers = ((string) element.Attribute("Modifiers") ?? "").Split(',');
             }
             Log.Info($"{_channels.Count} channel(s) read from {parameters.ChannelsFile}.");
         }

@@ -38,6 +38,7 @@ namespace Recar2.Algorithms.UI
         public PlateRecognitionPhaseConfiguration RecogConfiguration { get; set; }
         public ConvenientSetupUIConfiguration UIConfiguration { get; set; }
         public bool IsAdvanced { get; set; }
+        public PPAPhasesFactory PhasesFactory { get; set; }
         public IExternalProcessing ExternalProcessing { get; set; }
         public IVideoResolutionInfo VideoResolutionInfo { get; set; }
         public IReadOnlyList<IPreviewImageSourceFactory> ImageSourceFactories { get; set; }

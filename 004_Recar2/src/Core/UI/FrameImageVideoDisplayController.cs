@@ -28,6 +28,7 @@ namespace Recar2.Core.UI
 
             // A closed window disposes its images; their frames then stop being delivered.
             Image.Disposed += (sender, args) => Dispose();
+            Image.MouseUp += OnImageMouseUp;
         }
 
         public event EventHandler VideoChannelChanged;

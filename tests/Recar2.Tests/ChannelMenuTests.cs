@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Mallenom.IPL;
+using Mallenom.Setup;
+using Recar2.AlgProcessor.UI;
+using Recar2.Algorithms.UI;
+using Recar2.Controls;
+using Recar2.Core;
+using Recar2.Core.Forms;
+using Recar2.Core.UI;
+using Xunit;
+using static Recar2.Tests.ChannelSetupTests;
+
+namespace Recar2.Tests
+{
+    /// <summary>The context menu of a video (R2) and the channel commands it runs (R3, R5..R8).</summary>
+    public sealed class ChannelMenuTests : IDisposable
+    {
+        private readonly string _channelsFile = Path.GetTempFileName();
+        private readonly Kernel _kernel;
+        private readonly MultiVideoForm _form;
+
+        public ChannelMenuTests()
+        {
+            File.WriteAllText(_channelsFile, @"<Channels>
+  <Channel Id='0' Name='A' Intended='Capture' Source='TestPattern' Width='160' Height='90' FrameRate='25' Modifiers='SpeedMeasureFactory' />
+  <Channel Id='1' Name='B' Intended='Capture' Source='TestPattern' Width='200' Height='100' FrameRate='25' />
+  <Channel Id='2' Name='C' Intended='OffLine' Source='TestPattern' Width='120' Height='90' FrameRate='25' />
+</Channels>");
+            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
+            _form = new MultiVideoForm(_kernel, new KernelUIConfiguration(), 0);
+            _form.Show();
+        }
+
+        public void Dispose()
+        {
+            _form.Dispose();
+            _kernel.Dispose();
+            File.Delete(_channelsFile);
+        }
+
+        private FrameImageVideoDisplayController Controller(int slot)
+        {
+            var image = _form.VideoControl.Slots[slot].Control;
+            var controllers = (System.Collections.IDictionary) typeof(MultiVideoControl)
+                .GetField("_controllers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form.VideoControl);
+            return (FrameImageVideoDisplayController) controllers[image];
+        }
+
+        /// <summary>Right-clicks the slot's video as the user does and returns the menu it shows.</summary>
+        private VideoChannelMenu RightClick(int slot)
+        {
+            var image = _form.VideoControl.Slots[slot].Control;
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(image, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0) });
+            var menu = Controller(slot).Menu;
+            Assert.True(menu.Visible);
+            return menu;
+        }
+
+        private static ToolStripMenuItem Item(ToolStrip menu, params string[] path)
+        {
+            var items = menu.Items;
+            ToolStripMenuItem item = null;
+            foreach (var text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                items = item.DropDownItems;
+            }
+            return item;
+        }
+
+        /// <summary>Runs the action on the dialog of type T as soon as a menu command opens it.</summary>
+        private static void OnDialog<T>(Action<T> act) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dialog == null) return;
+                timer.Stop();
+                act(dialog);
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void MenuTogglesOverlaysSurveillanceAndSwitchesTheChannel()
+        {
+            var controller = Controller(0);
+            var menu = RightClick(0);
+            Assert.True(Item(menu, "A").Checked);
+
+            Item(menu, "Overlays", "Channel name").PerformClick();
+            Assert.False(controller.ShowChannelName);
+            Item(menu, "Overlays", "Camera controls", "Always show").PerformClick();
+            Assert.Equal(OverlayVisibility.Always, controller.VideoSourceWidgetsVisibility);
+            Item(menu, "Surveillance only").PerformClick();
+            Assert.True(_kernel.GetChannel(0).SurveillanceOnly);
+
+            Item(menu, "B").PerformClick();
+            Assert.Same(_kernel.GetChannel(1), controller.VideoChannel);
+            menu.Close();
+            menu = RightClick(0);
+            Assert.True(Item(menu, "B").Checked);
+            Assert.False(Item(menu, "Surveillance only").Checked);
+            Assert.True(Item(menu, "Overlays", "Camera controls", "Always show").Checked);
+        }
+
+        [Fact]
+        public void SetupItemsFollowTheChannelIntentAndItsModifiers()
+        {
+            var menu = RightClick(0);
+            Assert.True(Item(menu, "Speed measure area...").Enabled);
+            Item(menu, "B").PerformClick();
+            menu = RightClick(0);
+            Assert.False(Item(menu, "Speed measure area...").Enabled);
+            Assert.True(Item(menu, "Recognition zone and plate size...").Enabled);
+            Item(menu, "C").PerformClick();
+            menu = RightClick(0);
+            Assert.False(Item(menu, "Recognition zone and plate size...").Enabled);
+            Assert.False(Item(menu, "Recognition parameters...").Enabled);
+            Assert.False(Item(menu, "Surveillance only").Enabled);
+            Assert.True(Item(menu, "Video preprocessing...").Enabled);
+        }
+
+        [Fact]
+        public void PreprocessingFromTheMenuTurnsTheChannelsVideo()
+        {
+            OnDialog<ImageTransformSetupForm>(dialog =>
+            {
+                Find<ComboBox>(dialog, "rotationBox").SelectedItem = 270;
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Item(RightClick(0), "Video preprocessing...").PerformClick();
+            Assert.Equal(270, _kernel.GetChannel(0).ImageTransformParametersSource.Parameters.Rotation);
+        }
+
+        [Fact]
+        public void LogWindowOpensOncePerChannelAndClosesWithTheKernel()
+        {
+            Item(RightClick(0), "Channel log").PerformClick();
+            Item(RightClick(0), "Channel log").PerformClick();
+            var logs = Application.OpenForms.OfType<VideoChannelLogForm>().ToArray();
+            Assert.Single(logs);
+            Item(RightClick(0), "Additional video window").PerformClick();
+            Assert.Equal(2, Application.OpenForms.OfType<MultiVideoForm>().Count());
+            _kernel.Dispose();
+            Assert.True(logs[0].IsDisposed);
+            Assert.Single(Application.OpenForms.OfType<MultiVideoForm>());
+        }
+    }
+}
