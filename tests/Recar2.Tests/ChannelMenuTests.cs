@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -127,16 +128,95 @@ namespace Recar2.Tests
             Assert.True(Item(menu, "Video preprocessing...").Enabled);
         }
 
+        private static void Press(Control control, MouseButtons button, Point at, string method) =>
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
+
+        private Size NextTransformedFrameSize(VideoChannel channel)
+        {
+            var size = Size.Empty;
+            using (channel.VideoStreams.Transformed.Subscribe((f, m) => size = f.Value.Size))
+                PumpUntil(() => !size.IsEmpty);
+            return size;
+        }
+
         [Fact]
         public void PreprocessingFromTheMenuTurnsTheChannelsVideo()
         {
             OnDialog<ImageTransformSetupForm>(dialog =>
             {
                 Find<ComboBox>(dialog, "rotationBox").SelectedItem = 270;
+                PumpUntil(() => dialog.Preview.FrameSize == new Size(90, 160));
                 Find<Button>(dialog, "okButton").PerformClick();
             });
             Item(RightClick(0), "Video preprocessing...").PerformClick();
             Assert.Equal(270, _kernel.GetChannel(0).ImageTransformParametersSource.Parameters.Rotation);
+            Assert.Equal(new Size(90, 160), NextTransformedFrameSize(_kernel.GetChannel(0)));
+        }
+
+        [Fact]
+        public void ZoneDraggedInTheMenusDialogBecomesTheChannelsZoneAndPlateSize()
+        {
+            var channel = _kernel.GetChannel(1);
+            var suspendedMeanwhile = false;
+            OnDialog<AlgorithmsSetupForm>(dialog =>
+            {
+                var page = (ConvenientAlgorithmSetupControl) dialog.SetupControls.Single();
+                PumpUntil(() => page.Preview.FrameBounds.Width > 0);
+                Press(page.Preview, MouseButtons.Left, ClientPointOf(page.Preview, 20, 10), "OnMouseDown");
+                Press(page.Preview, MouseButtons.Left, ClientPointOf(page.Preview, 140, 80), "OnMouseMove");
+                Find<NumericUpDown>(dialog, "maxWidthBox").Value = 120;
+                Find<CheckBox>(dialog, "suspendBox").Checked = true;
+                suspendedMeanwhile = channel.SurveillanceOnly;
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            var menu = RightClick(0);
+            Item(menu, "B").PerformClick();
+            Item(RightClick(0), "Recognition zone and plate size...").PerformClick();
+
+            var composite = channel.ProcessUnit.Configuration.CompositeConfiguration;
+            Assert.InRange(composite.ConvenientAlgorithmConfiguration.CaptureArea.X, 19, 21);
+            Assert.InRange(composite.ConvenientAlgorithmConfiguration.CaptureArea.Bottom, 79, 81);
+            Assert.Equal(120, composite.RecogStencilAlgConfiguration.Parameters.MaxPlateWidth);
+            Assert.True(suspendedMeanwhile);
+            Assert.False(channel.SurveillanceOnly);
+        }
+
+        [Fact]
+        public void SpeedAreaSetInTheMenusDialogIsAppliedAndCancelChangesNothing()
+        {
+            var speed = _kernel.GetChannel(0).ProcessUnit.Configuration.CompositeConfiguration.SpeedControlConfiguration;
+            OnDialog<AlgorithmsSetupForm>(dialog => Find<Button>(dialog, "cancelButton").PerformClick());
+            Item(RightClick(0), "Speed measure area...").PerformClick();
+            Assert.False(speed.Enabled);
+
+            OnDialog<AlgorithmsSetupForm>(dialog =>
+            {
+                var page = (SpeedMeasureSetupControl) dialog.SetupControls.Single();
+                PumpUntil(() => page.Preview.FrameBounds.Height > 0);
+                Press(page.Preview, MouseButtons.Left, ClientPointOf(page.Preview, 80, 20), "OnMouseDown");
+                Find<CheckBox>(dialog, "enabledBox").Checked = true;
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Item(RightClick(0), "Speed measure area...").PerformClick();
+            Assert.True(speed.Enabled);
+            Assert.InRange(speed.EntryLine, 19, 21);
+            Assert.Equal(60, speed.ExitLine);
+        }
+
+        [Fact]
+        public void RecognitionParametersFromTheMenuOpenTheCaptureChannelsPages()
+        {
+            Type[] pages = null;
+            OnDialog<SetupForm>(dialog =>
+            {
+                pages = dialog.SetupControls.Select(c => c.GetType()).ToArray();
+                Find<Button>(dialog, "cancelButton").PerformClick();
+            });
+            Item(RightClick(0), "Recognition parameters...").PerformClick();
+            Assert.Equal(typeof(GeneralAlgSetup), pages[0]);
+            Assert.Contains(typeof(MotionDetectionSetup), pages);
+            Assert.DoesNotContain(typeof(ParkingMonitoringAlgorithmSetup), pages);
         }
 
         [Fact]

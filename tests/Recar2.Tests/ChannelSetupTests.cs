@@ -1,41 +1,20 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Mallenom.Framework;
 using Mallenom.Imaging;
 using Mallenom.IPL;
-using Recar2.AlgProcessor.UI;
 using Recar2.Algorithms;
 using Recar2.Algorithms.UI;
-using Recar2.Core;
 using Xunit;
 
 namespace Recar2.Tests
 {
-    /// <summary>The channel setup dialogs: preprocessing (R5), recognition zone (R6), speed-measure area (R7).</summary>
-    public sealed class ChannelSetupTests : IDisposable
+    /// <summary>The rules under the channel setup dialogs: preprocessing (R5), recognition zone (R6), speed (R7).</summary>
+    public sealed class ChannelSetupTests
     {
-        private readonly string _channelsFile = Path.GetTempFileName();
-        private readonly Kernel _kernel;
-
-        public ChannelSetupTests()
-        {
-            File.WriteAllText(_channelsFile, "<Channels><Channel Id='0' Name='A' Source='TestPattern' Width='160' Height='90' FrameRate='25' /></Channels>");
-            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
-        }
-
-        public void Dispose()
-        {
-            _kernel.Dispose();
-            File.Delete(_channelsFile);
-        }
-
-        private VideoChannel Channel => _kernel.VideoChannels[0];
-
         internal static void PumpUntil(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
@@ -53,35 +32,6 @@ namespace Recar2.Tests
         {
             var r = preview.ToClient(new Rectangle(x, y, 0, 0));
             return new Point((int) Math.Round(r.X), (int) Math.Round(r.Y));
-        }
-
-        private Size NextTransformedFrameSize()
-        {
-            var size = Size.Empty;
-            using (Channel.VideoStreams.Transformed.Subscribe((f, m) => size = f.Value.Size))
-                PumpUntil(() => !size.IsEmpty);
-            return size;
-        }
-
-        [Fact]
-        public void PreprocessingOkTurnsTheTransformedStream()
-        {
-            Assert.Equal(new Size(160, 90), NextTransformedFrameSize());
-            var context = new ImageTransformSetupContext
-            {
-                ImageDataAllocatorReference = _kernel.ImageDataAllocatorReference,
-                PreviewImageSources = new IPreviewImageSource[] { new ImageStreamAsPreviewImageSourceFactory(Channel.VideoStreams.Live).Create() }
-            };
-            using (var form = new ImageTransformSetupForm(context, Channel.ImageTransformParametersSource))
-            {
-                form.Show();
-                Find<ComboBox>(form, "rotationBox").SelectedItem = 90;
-                PumpUntil(() => form.Preview.FrameSize == new Size(90, 160));
-                Find<Button>(form, "okButton").PerformClick();
-                Assert.True(form.ParametersWereUpdated);
-            }
-            Assert.Equal(90, Channel.ImageTransformParametersSource.Parameters.Rotation);
-            Assert.Equal(new Size(90, 160), NextTransformedFrameSize());
         }
 
         [Theory]
@@ -108,41 +58,9 @@ namespace Recar2.Tests
         }
 
         [Fact]
-        public void ZoneDraggedOnThePreviewIsAppliedWithThePlateSizes()
-        {
-            var zone = new ConvenientAlgorithmConfiguration();
-            var recognition = new PlateRecognitionPhaseConfiguration();
-            var context = new ConvenientAlgorithmSetupContext(Channel.ChannelName)
-            {
-                Configuration = zone,
-                RecogConfiguration = recognition,
-                ImageSourceFactories = new IPreviewImageSourceFactory[] { new ImageStreamAsPreviewImageSourceFactory(Channel.VideoStreams.Transformed) }
-            };
-            using (var control = new ConvenientAlgorithmSetupControl(context))
-            using (var form = new AlgorithmsSetupForm(control))
-            {
-                form.Show();
-                PumpUntil(() => !control.Preview.FrameSize.IsEmpty && control.Preview.FrameBounds.Width > 0);
-                var preview = control.Preview;
-                var from = ClientPointOf(preview, 20, 10);
-                var to = ClientPointOf(preview, 140, 80);
-                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(preview, new object[] { new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0) });
-                typeof(Control).GetMethod("OnMouseMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(preview, new object[] { new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0) });
-                Find<NumericUpDown>(form, "maxWidthBox").Value = 120;
-                Find<Button>(form, "okButton").PerformClick();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-            }
-            Assert.InRange(zone.CaptureArea.X, 19, 21);
-            Assert.InRange(zone.CaptureArea.Bottom, 79, 81);
-            Assert.Equal(120, recognition.MaxPlateWidth);
-        }
-
-        [Fact]
         public void ZoneIsClippedToTheFrameAndPlatesOutsideOrOfOtherWidthsAreRefused()
         {
-            var algorithm = new ConvenientAlgorithm(new ConvenientAlgorithmConfiguration { CaptureArea = new Rectangle(100, 50, 200, 100) }, new PlateRecognitionPhaseConfiguration());
+            var algorithm = new ConvenientAlgorithm(new ConvenientAlgorithmConfiguration { CaptureArea = new Rectangle(100, 50, 200, 100) }, new CompositeConfiguration("Default").PlateRecognitionPhaseConfiguration);
             algorithm.Recognition.SetPlateWidths(40, 80);
             Assert.Equal(Rectangle.FromLTRB(100, 50, 160, 90), algorithm.GetCaptureArea(new Size(160, 90)));
             Assert.True(algorithm.Accepts(new Rectangle(110, 60, 40, 10), new Size(160, 90)));
@@ -152,25 +70,13 @@ namespace Recar2.Tests
         }
 
         [Fact]
-        public void SpeedLinesArePlacedByClicksAndApplied()
+        public void SpeedIsTheDistanceOverTheTimeBetweenTheLines()
         {
             var speed = new SpeedControlConfiguration();
-            using (var control = new SpeedMeasureSetupControl(Channel.ImageSource.Images, speed))
-            using (var form = new AlgorithmsSetupForm(control))
-            {
-                form.Show();
-                PumpUntil(() => control.Preview.FrameBounds.Height > 0);
-                var click = ClientPointOf(control.Preview, 80, 20);
-                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(control.Preview, new object[] { new MouseEventArgs(MouseButtons.Left, 1, click.X, click.Y, 0) });
-                Find<CheckBox>(form, "enabledBox").Checked = true;
-                Find<NumericUpDown>(form, "distanceBox").Value = 12.5m;
-                Find<Button>(form, "okButton").PerformClick();
-            }
-            Assert.True(speed.Enabled);
-            Assert.InRange(speed.EntryLine, 19, 21);
-            Assert.Equal(60, speed.ExitLine);
+            speed.Set(true, 20, 60, 12.5);
             Assert.Equal(45, speed.GetSpeedKmh(TimeSpan.FromSeconds(1)), 3);
+            Assert.Throws<ArgumentException>(() => speed.Set(true, 30, 30, 10));
+            Assert.Throws<ArgumentOutOfRangeException>(() => speed.GetSpeedKmh(TimeSpan.Zero));
         }
     }
 }

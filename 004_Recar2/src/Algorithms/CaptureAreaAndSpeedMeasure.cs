@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Mallenom.ComponentModel;
 
 namespace Recar2.Algorithms
 {
@@ -25,23 +26,31 @@ namespace Recar2.Algorithms
         }
     }
 
-    /// <summary>The plate sizes, in frame pixels, the recognition phase accepts.</summary>
+    /// <summary>The plate sizes, in frame pixels, the recognition phase accepts: those of its stencil parameters.</summary>
     public sealed class PlateRecognitionPhaseConfiguration
     {
-        public const int DefaultMinPlateWidth = 60;
-        public const int DefaultMaxPlateWidth = 300;
+        private readonly ModifiableObject<RecogStencilAlgParameters> _stencil;
 
-        public int MinPlateWidth { get; private set; } = DefaultMinPlateWidth;
+        public PlateRecognitionPhaseConfiguration(ModifiableObject<RecogStencilAlgParameters> stencil)
+        {
+            _stencil = stencil ?? throw new ArgumentNullException(nameof(stencil));
+        }
 
-        public int MaxPlateWidth { get; private set; } = DefaultMaxPlateWidth;
+        public int MinPlateWidth => _stencil.Parameters.MinPlateWidth;
+
+        public int MaxPlateWidth => _stencil.Parameters.MaxPlateWidth;
 
         public void SetPlateWidths(int minWidth, int maxWidth)
         {
             if (minWidth < 1) throw new ArgumentOutOfRangeException(nameof(minWidth), minWidth, "The smallest plate must be at least one pixel wide.");
             if (maxWidth < minWidth) throw new ArgumentOutOfRangeException(nameof(maxWidth), maxWidth, "The largest plate is smaller than the smallest.");
-            MinPlateWidth = minWidth;
-            MaxPlateWidth = maxWidth;
+            _stencil.Parameters = _stencil.Parameters with { MinPlateWidth = minWidth, MaxPlateWidth = maxWidth };
         }
+    }
+
+    public sealed partial class CompositeConfiguration
+    {
+        private PlateRecognitionPhaseConfiguration _plateRecognitionPhaseConfiguration;
     }
 
     /// <summary>Applies the recognition zone and the plate sizes to what a frame offers.</summary>

@@ -149,7 +149,7 @@ namespace Recar2.Algorithms
         public ModifiableObject<RecogStencilAlgParameters> RecogStencilAlgConfiguration { get; } = new(RecogStencilAlgParameters.Defaults);
         public ModifiableObject<KnownPlatesAlgorithmParameters> KnownPlatesAlgorithmConfiguration { get; } = new(KnownPlatesAlgorithmParameters.Defaults);
         public ConvenientAlgorithmConfiguration ConvenientAlgorithmConfiguration { get; } = new();
-        public PlateRecognitionPhaseConfiguration PlateRecognitionPhaseConfiguration { get; } = new();
+        public PlateRecognitionPhaseConfiguration PlateRecognitionPhaseConfiguration => _plateRecognitionPhaseConfiguration ??= new(RecogStencilAlgConfiguration);
         public SpeedControlConfiguration SpeedControlConfiguration { get; } = new();
     }
 }

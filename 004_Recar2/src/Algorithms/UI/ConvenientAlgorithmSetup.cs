@@ -157,8 +157,8 @@ namespace Recar2.Algorithms.UI
         public void SetDefaults()
         {
             SetArea(Rectangle.Empty);
-            MinWidthBox.Value = PlateRecognitionPhaseConfiguration.DefaultMinPlateWidth;
-            MaxWidthBox.Value = PlateRecognitionPhaseConfiguration.DefaultMaxPlateWidth;
+            MinWidthBox.Value = RecogStencilAlgParameters.Defaults.MinPlateWidth;
+            MaxWidthBox.Value = RecogStencilAlgParameters.Defaults.MaxPlateWidth;
         }
 
         private NumericUpDown AddNumber(TableLayoutPanel panel, string labelId, string labelText, string name, int min, int max)
