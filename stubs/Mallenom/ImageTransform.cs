@@ -336,7 +336,16 @@ namespace Mallenom.IPL
 
         private void OnPreviewFrame(IReadOnlyReference<ImageData> frame, IMetadataProvider metadata)
         {
-            var transformed = _edited.Apply(frame.Value, null);
+            ImageData transformed;
+            try
+            {
+                transformed = _edited.Apply(frame.Value, _context.ImageDataAllocatorReference?.Value);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The allocator went away with its kernel; the dialog is closing.
+                return;
+            }
             _preview.UpdateImage(ReferenceEquals(transformed, frame.Value) ? frame : new Reference<ImageData>(transformed));
         }
 
