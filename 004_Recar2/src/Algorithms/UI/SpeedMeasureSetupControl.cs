@@ -64,7 +64,7 @@ namespace Recar2.Algorithms.UI
         public void UpdateControl()
         {
             EnabledBox.Checked = _parameters.Enabled;
-            DistanceBox.Value = (decimal) _parameters.DistanceMeters;
+            DistanceBox.Value = Math.Max(DistanceBox.Minimum, Math.Min(DistanceBox.Maximum, (decimal) _parameters.DistanceMeters));
             SetLines(_parameters.EntryLine, _parameters.ExitLine);
         }
 
