@@ -153,7 +153,7 @@ namespace Recar2.Algorithms
         public ModifiableObject<KnownPlatesAlgorithmParameters> KnownPlatesAlgorithmConfiguration { get; } = new(KnownPlatesAlgorithmParameters.Defaults);
         public ModifiableObject<VehicleTypeClassifierParameters> VehicleTypeClassificationPhaseConfiguration { get; } = new(new VehicleTypeClassifierParameters());
         public ConvenientAlgorithmConfiguration ConvenientAlgorithmConfiguration { get; } = new();
-        public PlateRecognitionPhaseConfiguration PlateRecognitionPhaseConfiguration { get; } = new();
+        public PlateRecognitionPhaseConfiguration PlateRecognitionPhaseConfiguration => _plateRecognitionPhaseConfiguration ??= new(RecogStencilAlgConfiguration);
         public SpeedControlConfiguration SpeedControlConfiguration { get; } = new();
     }
 }
