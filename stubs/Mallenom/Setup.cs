@@ -111,14 +111,7 @@ namespace Mallenom.Setup
         /// <summary>Applies every page; stops at the first page whose values are not valid.</summary>
         public bool ApplyAll() => _setupControls.All(c => c.Apply());
 
-        protected override void Dispose(bool disposing)
-        {
-            // The pages belong to the caller, who disposes them; they leave the form first.
-            if (disposing)
-            {
-                foreach (Control page in _setupControls) page.Parent?.Controls.Remove(page);
-            }
-            base.Dispose(disposing);
-        }
+        /// <summary>The pages are disposed with the form, as its children (disposing one again does nothing).</summary>
+        protected override void Dispose(bool disposing) => base.Dispose(disposing);
     }
 }

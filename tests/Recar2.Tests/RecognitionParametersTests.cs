@@ -39,39 +39,57 @@ namespace Recar2.Tests
 
         private ProcessUnitConfiguration Configuration => Channel.ProcessUnitConfiguration;
 
-        /// <summary>The pages ShowAlgsSetupForm shows for an evidence-classifier channel, in its order.</summary>
-        private IEnumerable<ISetupControl> Pages()
-        {
-            yield return new GeneralAlgSetup(new ProcessUnitConfigurationContext(Channel));
-            yield return new ParkingMonitoringAlgorithmSetup(Channel.ProcessUnitConfiguration);
-            yield return new MotionDetectionSetup(Channel.ProcessUnitConfiguration, Channel, _kernel.AdvancedMode, Channel.ProcessUnit.PhasesFactory);
-            yield return new VehicleDetectionSetupControl(Channel.ProcessUnitConfiguration);
-            foreach (var page in Channel.ProcessUnit.GetSetupControls(_kernel.AdvancedMode)) yield return page;
-        }
-
         private static void Select<T>(Control root, string name, T value) where T : struct, Enum =>
             Find<ComboBox>(root, name).SelectedItem = Enums.GetItem(value, Locale.Current);
 
-        [Fact]
-        public void ApplyWritesEveryPageIntoTheChannelsConfiguration()
+        /// <summary>Opens a modal setup dialog and does the action in it; a dialog the action leaves open closes with Cancel.</summary>
+        private static void InDialog<T>(Action open, Action<T> action) where T : SetupForm
         {
-            var pages = Pages().ToArray();
-            using (var form = new SetupForm(pages))
+            Exception failure = null;
+            var done = false;
+            using (var timer = new Timer { Interval = 200 })
             {
-                form.Show();
-                Find<NumericUpDown>(form, "_txtFrameQueueSize").Value = 25;
-                Select(form, "_cmbBlockFromDecision", BlockByPrevDecisionMode.AnyPlate);
-                Find<NumericUpDown>(form, "_numFramesForEntry").Value = 3;
-                Select(form, "_cmbMotionDetectMethod", MotionDetectMethod.CodeAlt);
-                Find<NumericUpDown>(form, "_txtCoefMaxThreshold").Value = 0.05m;
-                Find<NumericUpDown>(form, "_numDetectEveryFrame").Value = 4;
-                Find<CheckBox>(form, "_chkEnabledVT").Checked = true;
-                Assert.Equal(ProcessUnitParameters.Defaults, Configuration.Parameters);
-
-                Find<Button>(form, "applyButton").PerformClick();
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Modal);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    done = true;
+                    try { action(dialog); }
+                    catch (Exception exception) { failure = exception; }
+                    finally { if (dialog.DialogResult == DialogResult.None) dialog.DialogResult = DialogResult.Cancel; }
+                };
+                timer.Start();
+                open();
             }
-            foreach (Control page in pages) page.Dispose();
+            Assert.True(done, "no dialog");
+            Assert.Null(failure);
+        }
 
+        [Fact]
+        public void ApplyInTheRecognitionParametersDialogChangesTheChannelsConfiguration()
+        {
+            Type[] pages = null;
+            var unchangedBeforeApply = false;
+            var result = DialogResult.None;
+            InDialog<SetupForm>(() => result = Channel.ShowAlgsSetupForm(), dialog =>
+            {
+                pages = dialog.SetupControls.Select(c => c.GetType()).ToArray();
+                Find<NumericUpDown>(dialog, "_txtFrameQueueSize").Value = 25;
+                Select(dialog, "_cmbBlockFromDecision", BlockByPrevDecisionMode.AnyPlate);
+                Find<NumericUpDown>(dialog, "_numFramesForEntry").Value = 3;
+                Select(dialog, "_cmbMotionDetectMethod", MotionDetectMethod.CodeAlt);
+                Find<NumericUpDown>(dialog, "_txtCoefMaxThreshold").Value = 0.05m;
+                Find<NumericUpDown>(dialog, "_numDetectEveryFrame").Value = 4;
+                Find<CheckBox>(dialog, "_chkEnabledVT").Checked = true;
+                unchangedBeforeApply = Configuration.Parameters == ProcessUnitParameters.Defaults;
+                Find<Button>(dialog, "applyButton").PerformClick();
+            });
+            Assert.Equal(DialogResult.Cancel, result);
+
+            Assert.Equal(new[] { typeof(GeneralAlgSetup), typeof(ParkingMonitoringAlgorithmSetup), typeof(MotionDetectionSetup),
+                typeof(VehicleDetectionSetupControl), typeof(AdditionalClassificationSetupControl) }, pages);
+            Assert.True(unchangedBeforeApply);
             var unit = Configuration.Parameters;
             Assert.Equal((25, BlockByPrevDecisionMode.AnyPlate, MotionDetectMethod.CodeAlt), (unit.FrameQueueSize, unit.BlockByPrevDecisionMode, unit.MotionDetectMethod));
             Assert.Equal(ProcessUnitParameters.Defaults.DecisionKeepTimeout, unit.DecisionKeepTimeout);
@@ -109,20 +127,13 @@ namespace Recar2.Tests
             using (var form = new SetupForm(new ISetupControl[] { page }))
             {
                 form.Show();
-                var timer = new Timer { Interval = 300 };
-                timer.Tick += (s, e) =>
+                InDialog<SingleControlSetupForm>(() => Find<Button>(form, "_btnDetail").PerformClick(), dialog =>
                 {
-                    var dialog = Application.OpenForms.OfType<SingleControlSetupForm>().SingleOrDefault();
-                    if (dialog == null) return;
-                    timer.Stop();
                     var detail = (MotionDetectionSetupControl) dialog.SetupControls[0];
                     detail.KM.Value = 30;
                     detail.CoefMinThreshold.Value = 0.2m;
                     Find<Button>(dialog, "okButton").PerformClick();
-                };
-                timer.Start();
-                Find<Button>(form, "_btnDetail").PerformClick();
-                timer.Dispose();
+                });
                 // The page shows the dialog's lower threshold, and the process unit has both values.
                 Assert.Equal(0.2m, Find<NumericUpDown>(form, "_txtCoefMinThreshold").Value);
             }
