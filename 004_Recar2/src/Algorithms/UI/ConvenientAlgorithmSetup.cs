@@ -38,6 +38,7 @@ namespace Recar2.Algorithms.UI
         public PlateRecognitionPhaseConfiguration RecogConfiguration { get; set; }
         public ConvenientSetupUIConfiguration UIConfiguration { get; set; }
         public bool IsAdvanced { get; set; }
+        public PPAPhasesFactory PhasesFactory { get; set; }
         public IExternalProcessing ExternalProcessing { get; set; }
         public IVideoResolutionInfo VideoResolutionInfo { get; set; }
         public IReadOnlyList<IPreviewImageSourceFactory> ImageSourceFactories { get; set; }
@@ -156,8 +157,8 @@ namespace Recar2.Algorithms.UI
         public void SetDefaults()
         {
             SetArea(Rectangle.Empty);
-            MinWidthBox.Value = PlateRecognitionPhaseConfiguration.DefaultMinPlateWidth;
-            MaxWidthBox.Value = PlateRecognitionPhaseConfiguration.DefaultMaxPlateWidth;
+            MinWidthBox.Value = RecogStencilAlgParameters.Defaults.MinPlateWidth;
+            MaxWidthBox.Value = RecogStencilAlgParameters.Defaults.MaxPlateWidth;
         }
 
         private NumericUpDown AddNumber(TableLayoutPanel panel, string labelId, string labelText, string name, int min, int max)
