@@ -108,14 +108,19 @@ namespace Recar2.Tests
         }
 
         [Fact]
-        public void OnlyChannelsMeantForRecognitionShowAStage()
+        public void ACaptureChannelShowsItsMotionButNoStage()
         {
             var (form, controller) = OpenSlot(1);
             using (form)
             {
                 _kernel.StartAsync().Wait();
                 controller.ShowRecognitionStage = true;
-                PumpUntil(() => _kernel.GetChannel(1).ProcessedFrames > 0);
+                controller.ShowMotionData = true;
+                PumpUntil(() =>
+                {
+                    using (var bitmap = Render(controller.Image))
+                        return Any(bitmap, new Rectangle(0, 176, 320, 24), c => c.R == 255 && c.G == 0 && c.B == 0);
+                });
                 using (var bitmap = Render(controller.Image))
                     Assert.False(Any(bitmap, new Rectangle(Point.Empty, bitmap.Size), IsStageBar));
             }
