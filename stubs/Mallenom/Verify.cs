@@ -11,10 +11,10 @@ namespace Mallenom
     }
 
     /// <summary>Checks that throw when a caller breaks a rule.</summary>
-    public static class Verify
+    public static partial class Verify
     {
         /// <summary>Argument checks: the parameter name is optional.</summary>
-        public static class Argument
+        public static partial class Argument
         {
             public static void IsNotNull(object value, string parameterName = null)
             {

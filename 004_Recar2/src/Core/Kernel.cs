@@ -56,6 +56,7 @@ namespace Recar2.Core
                 var name = (string) element.Attribute("Name") ?? $"Channel {id}";
                 var intended = (ChannelIntend) Enum.Parse(typeof(ChannelIntend), (string) element.Attribute("Intended") ?? nameof(ChannelIntend.Capture));
                 _channels.Add(new VideoChannel(this, id, name, intended, CreateImageSource(element, name)));
+                _channels[_channels.Count - 1].DecisionModifiers = ((string) element.Attribute("Modifiers") ?? "").Split(',');
             }
             Log.Info($"{_channels.Count} channel(s) read from {parameters.ChannelsFile}.");
         }
@@ -125,6 +126,12 @@ namespace Recar2.Core
                         (int?) channel.Attribute("Width") ?? 640,
                         (int?) channel.Attribute("Height") ?? 360,
                         double.Parse((string) channel.Attribute("FrameRate") ?? "10", CultureInfo.InvariantCulture));
+                case "Preset":
+                    // A test pattern camera taking its frames in turns of presets.
+                    return new FramePresets.PresetImageSource<TestPatternImageSource>(new TestPatternImageSource(ImageDataAllocator, name,
+                        (int?) channel.Attribute("Width") ?? 640,
+                        (int?) channel.Attribute("Height") ?? 360,
+                        double.Parse((string) channel.Attribute("FrameRate") ?? "10", CultureInfo.InvariantCulture)));
                 default:
                     throw new InvalidDataException($"Unknown image source '{source}' in channel {name}.");
             }
