@@ -12,6 +12,7 @@ using Recar2.Core.Forms;
 using Recar2.Core.UI;
 using Recar2.UI;
 using Xunit;
+using static Recar2.Tests.ChannelSetupTests;
 
 namespace Recar2.Tests
 {
@@ -33,17 +34,6 @@ namespace Recar2.Tests
         {
             _kernel.Dispose();
             File.Delete(_channelsFile);
-        }
-
-        private static void PumpUntil(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
         }
 
         private static Bitmap Render(Control control)

@@ -9,6 +9,7 @@ using Recar2.Core;
 using Recar2.Core.Forms;
 using Recar2.Core.UI;
 using Xunit;
+using static Recar2.Tests.ChannelSetupTests;
 
 // One collection on one dedicated thread: Mono resumes every Windows Forms await on the thread that
 // made the first control, so the tests must all run there.
@@ -43,17 +44,6 @@ namespace Recar2.Tests
         }
 
         private ExtFrameImage[] SlotImages => _form.VideoControl.Slots.Select(s => (ExtFrameImage) s.Control).ToArray();
-
-        private static void PumpUntil(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
 
         [Fact]
         public void EverySlotShowsTheLiveFramesOfItsOwnChannel()
