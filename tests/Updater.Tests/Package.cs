@@ -57,26 +57,7 @@ namespace Updater.Tests
             using (var process = Process.Start(info))
             {
                 process.WaitForExit();
-                WaitForStandIns();
                 return process.ExitCode;
-            }
-        }
-
-        /// <summary>
-        /// Lets the stand-ins started without waiting (servers, clients) end first: the updater's
-        /// next look at the process list must not meet a process that is just ending.
-        /// </summary>
-        private static void WaitForStandIns()
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                try
-                {
-                    if (Process.GetProcessesByName("installer").Length == 0)
-                        return;
-                }
-                catch (InvalidOperationException) { }
-                System.Threading.Thread.Sleep(100);
             }
         }
 

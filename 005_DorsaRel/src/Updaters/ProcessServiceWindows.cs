@@ -140,12 +140,21 @@ namespace DorsaRel.Updaters
             var lprocess = Process.GetProcesses();
             var currentProcessName = Process.GetCurrentProcess().ProcessName;
 
-            // Substring match is case-sensitive. The current process and names containing the
-            // exclusion pattern are left out.
+            // Substring match is case-sensitive. The current process, names containing the
+            // exclusion pattern and processes that ended before their name could be read are left out.
             return lprocess
                 .Where(process =>
-                    process.ProcessName.Contains(nameTemplate) &&
-                    process.ProcessName != currentProcessName && !process.ProcessName.Contains(excludeProcessNameTemplate))
+                {
+                    try
+                    {
+                        return process.ProcessName.Contains(nameTemplate) &&
+                            process.ProcessName != currentProcessName && !process.ProcessName.Contains(excludeProcessNameTemplate);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        return false;
+                    }
+                })
                 .ToArray();
         }
     }
