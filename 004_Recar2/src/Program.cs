@@ -15,7 +15,7 @@ namespace Recar2
         [STAThread]
         private static void Main()
         {
-            Application.EnableVisualStyles();
+            // Visual styles stay off: under Mono they draw FlatStyle.System buttons blank.
             Application.SetCompatibleTextRenderingDefault(false);
 
             using (var kernel = new Kernel(new KernelInitializationParameters()))

@@ -76,7 +76,6 @@ namespace Mallenom.Setup
                 content = tabs;
             }
             content.Dock = DockStyle.Fill;
-            ClientSize = new Size(size.Width + 16, size.Height + 80);
 
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
             ApplyButton = new Button { Name = "applyButton", Text = "Apply", AutoSize = true };
@@ -98,6 +97,14 @@ namespace Mallenom.Setup
             }
             Controls.Add(content);
             Controls.Add(buttons);
+            // The page area is the largest page's own size (with the tab headers and the pages'
+            // padding where there are tabs); the button bar takes its own height below it. Sized on
+            // load, when a font that the caller sets has taken effect.
+            Load += (s, e) =>
+            {
+                var tabsFrame = content is TabControl tabControl ? tabControl.Size - tabControl.DisplayRectangle.Size + new Size(6, 6) : Size.Empty;
+                ClientSize = size + tabsFrame + new Size(0, buttons.PreferredSize.Height);
+            };
             AcceptButton = ok;
             CancelButton = cancel;
 

@@ -148,7 +148,8 @@ namespace Mallenom.Video.Controls
 
         private VideoGridSlot AddSlot(int index)
         {
-            var control = new ExtFrameImage { ChannelId = index };
+            // A new slot shows the lowest channel number that no other slot shows yet.
+            var control = new ExtFrameImage { ChannelId = Enumerable.Range(0, _slots.Count + 1).First(id => _slots.All(s => ((ExtFrameImage) s.Control).ChannelId != id)) };
             var slot = new VideoGridSlot(index, control);
             control.MouseDown += (s, e) => SelectedSlot = slot;
             _slots.Add(slot);

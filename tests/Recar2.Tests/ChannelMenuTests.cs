@@ -224,7 +224,7 @@ namespace Recar2.Tests
         {
             Item(RightClick(0), "Channel log").PerformClick();
             Item(RightClick(0), "Channel log").PerformClick();
-            var logs = Application.OpenForms.OfType<VideoChannelLogForm>().ToArray();
+            var logs = Application.OpenForms.OfType<Recar2.UI.LogForm>().ToArray();
             Assert.Single(logs);
             Item(RightClick(0), "Additional video window").PerformClick();
             Assert.Equal(2, Application.OpenForms.OfType<MultiVideoForm>().Count());

@@ -126,6 +126,8 @@ namespace Recar2.Tests
                 extra.Show();
                 var slot = (ExtFrameImage) extra.VideoControl.SelectedSlot.Control;
                 Assert.Equal(1, slot.ChannelId);
+                var ids = extra.VideoControl.Slots.Select(s => ((ExtFrameImage) s.Control).ChannelId).ToArray();
+                Assert.Equal(ids.Distinct(), ids);
                 PumpUntil(() => slot.FrameCount > 2 && slot.FrameSize == _kernel.GetChannel(1).LastFrameSize);
 
                 extra.Close();
@@ -137,20 +139,21 @@ namespace Recar2.Tests
         }
 
         [Fact]
-        public void ChannelLogWindowListsOnlyThatChannelsEntries()
+        public void ChannelLogWindowListsThatChannelsProcessingStartAndStopOnly()
         {
-            var yard = _kernel.GetChannel(1);
-            yard.Log.Info("before the window opened");
-            using (var form = new VideoChannelLogForm(1))
+            _kernel.GetChannel(1).Log.Info("before the window opened");
+            using (var form = new LogForm(1))
             {
                 form.Show();
-                yard.Log.Info("yard entry");
+                _kernel.StartAsync().Wait();
+                _kernel.StopAsync().Wait();
                 _kernel.GetChannel(0).Log.Info("gate entry");
-                var lines = form.LogView.Items.Cast<LogEntry>().Select(e => e.Message).ToArray();
+                var view = (LogView) form.Controls["logView1"];
+                PumpUntil(() => view.Items.Cast<LogEntry>().Last().Message == "Processing stopped.");
+                var lines = view.Items.Cast<LogEntry>().Select(e => e.Message).ToArray();
 
-                Assert.Contains("before the window opened", lines);
-                Assert.Contains("yard entry", lines);
-                Assert.DoesNotContain("gate entry", lines);
+                Assert.Equal(new[] { "Processing started.", "Processing stopped." }, lines.Skip(Array.LastIndexOf(lines, "before the window opened") + 1));
+                Assert.Equal("Channel 1", form.Text);
             }
         }
     }

@@ -18,6 +18,14 @@ internal sealed class LogForm : Form
         InitializeComponent();
     }
 
+    /// <summary>The log window of one channel: it lists the entries of the channel's Log only.</summary>
+    public LogForm(int channelId) : this()
+    {
+        var logName = Core.VideoChannel.LogNameOf(channelId);
+        logView1.Filter = entry => entry.Source == logName;
+        Text = logName;
+    }
+
     /// <summary>
     /// Clean up any resources being used.
     /// </summary>

@@ -87,24 +87,40 @@ namespace Recar2.Core
         /// <summary>Frames handed to the plate reader.</summary>
         public long ProcessedFrames => _plateReader.FramesRead;
 
-        internal void StartProcessing() => _processing = true;
+        internal void StartProcessing()
+        {
+            _processing = true;
+            Log.Info("Processing started.");
+        }
 
-        internal void StopProcessing() => _processing = false;
+        internal void StopProcessing()
+        {
+            _processing = false;
+            Log.Info("Processing stopped.");
+        }
 
         private void OnFrameReceived(IReadOnlyReference<ImageData> frame, IMetadataProvider metadata)
         {
-            lock (_frameSync)
+            try
             {
-                if (IsDisposed) return;
-                _lastFrameSize = frame.Value.Size;
-                FpsCounter.Increment();
-                if (_processing && !SurveillanceOnly && TakeFrameForProcessing())
+                lock (_frameSync)
                 {
-                    _plateReader.Read(frame.Value);
+                    if (IsDisposed) return;
+                    _lastFrameSize = frame.Value.Size;
+                    FpsCounter.Increment();
+                    if (_processing && !SurveillanceOnly && TakeFrameForProcessing())
+                    {
+                        _plateReader.Read(frame.Value);
+                    }
                 }
+                VideoStreams.LiveImages.Publish(frame, metadata);
+                VideoStreams.TransformedImages.Publish(Transform(frame), metadata);
             }
-            VideoStreams.LiveImages.Publish(frame, metadata);
-            VideoStreams.TransformedImages.Publish(Transform(frame), metadata);
+            catch (Exception e) when (!e.IsCritical())
+            {
+                // A frame that the image source hands over broken is left out, and the channel's log tells of it.
+                Log.Error("A frame from the image source could not be taken.", e);
+            }
         }
 
         public void Dispose()

@@ -58,7 +58,7 @@ namespace Recar2.Core.UI
                 return tracker.Form;
             }
 
-            var form = new VideoChannelLogForm(videoChannel.Id);
+            var form = new Recar2.UI.LogForm(videoChannel.Id);
             tracker = new FormTracker(_logForms, (VideoChannel)videoChannel, form);
             _logForms.Add(tracker);
             form.Show();
