@@ -102,7 +102,7 @@ namespace Mallenom.Setup
             // load, when a font that the caller sets has taken effect.
             Load += (s, e) =>
             {
-                var tabsFrame = content is TabControl tabControl ? tabControl.Size - tabControl.DisplayRectangle.Size + new Size(6, 6) : Size.Empty;
+                var tabsFrame = content is TabControl tabControl ? tabControl.Size - tabControl.DisplayRectangle.Size + tabControl.TabPages[0].Padding.Size : Size.Empty;
                 ClientSize = size + tabsFrame + new Size(0, buttons.PreferredSize.Height);
             };
             AcceptButton = ok;

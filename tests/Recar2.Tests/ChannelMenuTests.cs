@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -20,18 +19,16 @@ namespace Recar2.Tests
     /// <summary>The context menu of a video (R2) and the channel commands it runs (R3, R5..R8).</summary>
     public sealed class ChannelMenuTests : IDisposable
     {
-        private readonly string _channelsFile = Path.GetTempFileName();
         private readonly Kernel _kernel;
         private readonly MultiVideoForm _form;
 
         public ChannelMenuTests()
         {
-            File.WriteAllText(_channelsFile, @"<Channels>
+            _kernel = KernelOf(@"<Channels>
   <Channel Id='0' Name='A' Intended='Capture' Source='TestPattern' Width='160' Height='90' FrameRate='25' Modifiers='SpeedMeasureFactory' />
   <Channel Id='1' Name='B' Intended='Capture' Source='TestPattern' Width='200' Height='100' FrameRate='25' />
   <Channel Id='2' Name='C' Intended='OffLine' Source='TestPattern' Width='120' Height='90' FrameRate='25' />
 </Channels>");
-            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
             _form = new MultiVideoForm(_kernel, new KernelUIConfiguration(), 0);
             _form.Show();
         }
@@ -40,7 +37,6 @@ namespace Recar2.Tests
         {
             _form.Dispose();
             _kernel.Dispose();
-            File.Delete(_channelsFile);
         }
 
         private FrameImageVideoDisplayController Controller(int slot)

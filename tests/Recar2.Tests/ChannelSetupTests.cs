@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -8,6 +9,7 @@ using Mallenom.Imaging;
 using Mallenom.IPL;
 using Recar2.Algorithms;
 using Recar2.Algorithms.UI;
+using Recar2.Core;
 using Xunit;
 
 namespace Recar2.Tests
@@ -24,6 +26,18 @@ namespace Recar2.Tests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
+        }
+
+        /// <summary>A kernel on the channels that the given Channels.xml text names.</summary>
+        internal static Kernel KernelOf(string channels)
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, channels);
+                return new Kernel(new KernelInitializationParameters { ChannelsFile = file });
+            }
+            finally { File.Delete(file); }
         }
 
         internal static T Find<T>(Control root, string name) where T : Control => (T) root.Controls.Find(name, true).Single();

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -18,22 +17,19 @@ namespace Recar2.Tests
 {
     public sealed class OverlaysAndLogTests : IDisposable
     {
-        private readonly string _channelsFile = Path.GetTempFileName();
         private readonly Kernel _kernel;
 
         public OverlaysAndLogTests()
         {
-            File.WriteAllText(_channelsFile, @"<Channels>
+            _kernel = KernelOf(@"<Channels>
   <Channel Id='0' Name='Gate' Intended='Recognize' Source='TestPattern' Width='320' Height='180' FrameRate='20' />
   <Channel Id='1' Name='Yard' Source='TestPattern' Width='320' Height='180' FrameRate='20' />
 </Channels>");
-            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
         }
 
         public void Dispose()
         {
             _kernel.Dispose();
-            File.Delete(_channelsFile);
         }
 
         private static Bitmap Render(Control control)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Mallenom.Imaging;
@@ -20,19 +19,16 @@ namespace Recar2.Tests
     /// <summary>The recognition parameters dialog (R3) and the motion measure behind it.</summary>
     public sealed class RecognitionParametersTests : IDisposable
     {
-        private readonly string _channelsFile = Path.GetTempFileName();
         private readonly Kernel _kernel;
 
         public RecognitionParametersTests()
         {
-            File.WriteAllText(_channelsFile, "<Channels><Channel Id='0' Name='A' Intended='EvidenceClassifier' Source='TestPattern' Width='160' Height='90' FrameRate='25' /></Channels>");
-            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
+            _kernel = KernelOf("<Channels><Channel Id='0' Name='A' Intended='EvidenceClassifier' Source='TestPattern' Width='160' Height='90' FrameRate='25' /></Channels>");
         }
 
         public void Dispose()
         {
             _kernel.Dispose();
-            File.Delete(_channelsFile);
         }
 
         private VideoChannel Channel => _kernel.VideoChannels[0];

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,19 +18,17 @@ namespace Recar2.Tests
 {
     public sealed class VideoGridTests : IDisposable
     {
-        private readonly string _channelsFile = Path.GetTempFileName();
         private readonly Kernel _kernel;
         private readonly MultiVideoForm _form;
 
         public VideoGridTests()
         {
             // Three channels of different frame sizes: the grid gets 2x2 slots, the last one has no channel.
-            File.WriteAllText(_channelsFile, @"<Channels>
+            _kernel = KernelOf(@"<Channels>
   <Channel Id='0' Name='A' Source='TestPattern' Width='160' Height='90' FrameRate='20' />
   <Channel Id='1' Name='B' Source='TestPattern' Width='200' Height='100' FrameRate='20' />
   <Channel Id='2' Name='C' Source='TestPattern' Width='240' Height='120' FrameRate='20' />
 </Channels>");
-            _kernel = new Kernel(new KernelInitializationParameters { ChannelsFile = _channelsFile });
             _form = new MultiVideoForm(_kernel, new KernelUIConfiguration(), 0);
             _form.Show();
         }
@@ -40,7 +37,6 @@ namespace Recar2.Tests
         {
             _form.Dispose();
             _kernel.Dispose();
-            File.Delete(_channelsFile);
         }
 
         private ExtFrameImage[] SlotImages => _form.VideoControl.Slots.Select(s => (ExtFrameImage) s.Control).ToArray();
