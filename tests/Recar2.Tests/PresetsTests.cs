@@ -45,7 +45,7 @@ namespace Recar2.Tests
                 form.Show();
                 Find<TabControl>(form, "_tcSettings").SelectedIndex = 1;
                 Find<ListBox>(form, "_lstPresets").SelectedIndex = 1;
-                Assert.All(new[] { "_cmdAdd", "_cmdEdit", "_cmdRemove" }, link => Assert.True(Find<LinkLabel>(form, link).Top + Find<LinkLabel>(form, link).Height / 2 <= Find<ListBox>(form, "_lstPresets").Top));
+                Assert.All(new[] { "_cmdAdd", "_cmdEdit", "_cmdRemove" }, link => Assert.True(Find<LinkLabel>(form, link).Bottom <= Find<ListBox>(form, "_lstPresets").Top));
 
                 // The user edits the second preset in its dialog: gain 12, motion detection after 5 frames.
                 var timer = new Timer { Interval = 50 };

@@ -476,7 +476,7 @@ namespace Recar2.Core.FramePresets.UI
             // 
             // _cmdAdd
             // 
-            this._cmdAdd.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._cmdAdd.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
             this._cmdAdd.Location = new System.Drawing.Point(243, 19);
             this._cmdAdd.Name = "_cmdAdd";
             this._cmdAdd.Size = new System.Drawing.Size(70, 15);
@@ -488,7 +488,7 @@ namespace Recar2.Core.FramePresets.UI
             // 
             // _cmdEdit
             // 
-            this._cmdEdit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._cmdEdit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
             this._cmdEdit.Location = new System.Drawing.Point(312, 19);
             this._cmdEdit.Name = "_cmdEdit";
             this._cmdEdit.Size = new System.Drawing.Size(70, 15);
@@ -500,7 +500,7 @@ namespace Recar2.Core.FramePresets.UI
             // 
             // _cmdRemove
             // 
-            this._cmdRemove.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._cmdRemove.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
             this._cmdRemove.Location = new System.Drawing.Point(378, 19);
             this._cmdRemove.Name = "_cmdRemove";
             this._cmdRemove.Size = new System.Drawing.Size(70, 15);
