@@ -1,12 +1,12 @@
 #!/bin/sh
-# Lays out an update-package folder: the built PelsaTro.exe and its DLLs, the package metadata
-# and the installer stand-in under each installer name the updater searches for.
+# Lays out an update-package folder: the built PelsaTro.exe with its configuration file and DLLs,
+# the package metadata and the installer stand-in under each installer name the updater searches for.
 # Usage: stubs/make-package.sh DIR [VERSION]
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 out="$here/../002_PelsaTro/bin/Debug/net48"
 mkdir -p "$1"
-cp "$out/PelsaTro.exe" "$out/UpdaterCommon.dll" "$out/netstandard.dll" "$1/"
+cp "$out/PelsaTro.exe" "$out/PelsaTro.exe.config" "$out/UpdaterCommon.dll" "$out/netstandard.dll" "$1/"
 echo "<Package><Version>${2:-2.5.0}</Version></Package>" > "$1/package.xml"
 for name in "Lornelio client installer.exe" "LornelioServer server installer.exe" \
     "LornelioPlayer Installer.exe" "Lornelio player installer.exe" "ndp48-x86-x64-allos-enu.exe" \

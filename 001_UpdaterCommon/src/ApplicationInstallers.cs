@@ -1,3 +1,5 @@
+using System.Configuration;
+
 namespace UpdaterCommon
 {
     /// <summary>
@@ -55,7 +57,8 @@ namespace UpdaterCommon
         
         /// <summary>
         /// The unattended install fixes the superuser account, the data directory and the C locale,
-        /// so a later upgrade must expect that data directory.
+        /// so a later upgrade must expect that data directory. The superuser's password is the
+        /// PostgresSuperPassword setting of the updater's configuration file.
         /// </summary>
         public static readonly PackageInstaller Postgres = new PackageInstaller
         {
@@ -64,7 +67,7 @@ namespace UpdaterCommon
             WildcardName = "postgresql-16*.exe",
             InstallArguments = "--mode unattended " +
                                "--superaccount postgres " +
-                               "--superpassword masterkey " +
+                               "--superpassword " + ConfigurationManager.AppSettings["PostgresSuperPassword"] + " " +
                                "--unattendedmodeui none " +
                                "--datadir \"C:\\ProgramData\\postgredb16\" " +
                                "--locale C"

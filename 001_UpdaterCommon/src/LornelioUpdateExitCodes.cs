@@ -57,7 +57,7 @@ namespace UpdaterCommon
         RemoveOldBackupError = 16,
 
         /// <summary>Ошибка при попытке откатить систему из резервной копии.</summary>
-        RestoreBackupError = 16,
+        RestoreBackupError = 19,
 
         /// <summary>
         /// Для успешного завершения обновления необходимо перезагрузить сервер.

@@ -26,6 +26,11 @@ namespace UpdaterCommon
 				// process.
 				firstApplicationInstance = _mutex.WaitOne(5000);
 			}
+			catch (AbandonedMutexException)
+			{
+				// The previous owner ended without releasing the mutex; the wait has acquired it.
+				firstApplicationInstance = true;
+			}
 			catch (Exception ex)
 			{
 				firstApplicationInstance = false;

@@ -12,9 +12,9 @@ namespace UpdaterCommon
 		/// Реализация функции проверки запуска кода под Wine в соответствии с
 		/// рекомендацией вайна https://marc.info/?l=wine-devel&m=161683584726576&w=2
 		/// </summary>
-		/// <returns>Строка с версией Wine</returns>
+		/// <returns>Указатель на строку с версией Wine; строка принадлежит Wine и не освобождается</returns>
 		[DllImport("ntdll.dll", EntryPoint = "wine_get_version")]
-		private static extern string wine_get_version();
+		private static extern IntPtr wine_get_version();
 
 		/// <summary>
 		/// Признак того, что версия Wine доступна (код выполняется под Wine).
@@ -32,7 +32,7 @@ namespace UpdaterCommon
 			{
 				// Outside Wine the entry point is missing and the call throws, which is read as
 				// not Wine.
-				return !string.IsNullOrEmpty(wine_get_version());
+				return !string.IsNullOrEmpty(Marshal.PtrToStringAnsi(wine_get_version()));
 			}
 			catch (Exception)
 			{

@@ -111,6 +111,9 @@ namespace Updater.Tests
                     Assert.Equal("2.5.0", key.GetValue("Version"));
                 Assert.Contains("reg import", first.Log);
                 first.AssertLogged("Lornelio.exe \n");
+
+                // A folder with no backup to restore from reports the restore error, not the old-backup removal one.
+                Assert.Equal(19, second.Run("-serverrevert"));
             }
         }
 

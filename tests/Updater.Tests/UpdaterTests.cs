@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.Threading;
 using Microsoft.Win32;
+using UpdaterCommon;
 using Xunit;
 
 namespace Updater.Tests
@@ -31,7 +34,7 @@ namespace Updater.Tests
             Assert.Equal(0, exitCode);
             Assert.Equal("new", File.ReadAllText(Path.Combine(destination, "old.txt")));
             Assert.Contains("LornelioPlayer Installer.exe /verysilent /skiplang /withoutdeps", package.Log);
-            Assert.Contains("postgresql-16.4-1-windows-x64.exe --mode unattended", package.Log);
+            Assert.Contains("postgresql-16.4-1-windows-x64.exe --mode unattended --superaccount postgres --superpassword masterkey --unattendedmodeui", package.Log);
             Assert.Contains("msiexec /i " + Path.Combine(package.Dir, "grdcontrol.msi"), package.Log);
             foreach (var hive in new[] { Registry.LocalMachine, Registry.CurrentUser })
             using (var key = hive.OpenSubKey(ClientUpdateKey))
@@ -65,6 +68,20 @@ namespace Updater.Tests
 
                 Assert.Equal(1, package.Run("key", "-nvrmode", "-sourcefolder", args[3], "-destinationfolder", args[5], "-pname", args[9]));
             }
+        }
+
+        [Fact]
+        public void MutexLeftByAnEndedUpdaterIsTakenOver()
+        {
+            Mutex left = null;
+            var ended = new Thread(() => left = new Mutex(true, @"Global\McUpdater1983-ended"));
+            ended.Start();
+            ended.Join();
+
+            // Exits the process (and the test run) where it takes the mutex for another instance's.
+            MutexHelper.CheckMutex("-ended");
+            MutexHelper.GetMutex().ReleaseMutex();
+            GC.KeepAlive(left);
         }
 
         [Fact]

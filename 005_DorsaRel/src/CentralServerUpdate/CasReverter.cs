@@ -95,7 +95,7 @@ namespace DorsaRel.CentralServerUpdate
             catch (Exception ex)
             {
                 Logger.LogError(ex, "Error while restoring binaries from backup.");
-                exitCode = (int) CasExitCodes.BackupError;
+                exitCode = (int) CasExitCodes.RestoreBackupError;
             }
 
             var configsBackuper = new ConfigsBackuper();
@@ -108,7 +108,7 @@ namespace DorsaRel.CentralServerUpdate
             catch (Exception ex)
             {
                 Logger.LogError(ex, "Error recovering configs from backup.");
-                exitCode = (int) CasExitCodes.BackupError;
+                exitCode = (int) CasExitCodes.RestoreBackupError;
             }
 
             return exitCode;

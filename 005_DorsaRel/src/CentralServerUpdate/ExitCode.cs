@@ -32,8 +32,10 @@ namespace DorsaRel.CentralServerUpdate
         Success = (int)ExitCode.NoError,
         CreatingErrorBackup = (int)LornelioUpdateExitCodes.BackupUnknownError,
         AppIsNotInstalled = (int)ExitCode.FileNotFoundError,
-        /// <summary>An old backup could not be removed, or a backup could not be restored.</summary>
-        BackupError = (int)LornelioUpdateExitCodes.RestoreBackupError,
+        /// <summary>An old backup could not be removed.</summary>
+        BackupError = (int)LornelioUpdateExitCodes.RemoveOldBackupError,
+        /// <summary>A backup could not be restored.</summary>
+        RestoreBackupError = (int)LornelioUpdateExitCodes.RestoreBackupError,
         ManualRebootNecessary = 18,
     }
 }
