@@ -2,8 +2,8 @@
 // stubs/make-package.sh copies it under the names the updater searches for; it acts by its own
 // file name. Every start appends "<name> <args>" to $STUB_LOG; a name containing $STUB_FAIL exits 1.
 // - "... server installer.exe": installs the server (Common.dll 2.5, Lornelio.exe, a config, a
-//   Start Menu folder) into /DIR, records it in the uninstall entry, with /AUTORUNSERVER true
-//   starts Lornelio.exe;
+//   Start Menu folder) into /DIR, records it in the uninstall entry and its service key, with
+//   /AUTORUNSERVER true starts Lornelio.exe;
 // - "... client installer.exe": puts LornelioClient.exe into /DIR and records the language;
 // - Lornelio.exe, the server: writes the port file beside itself;
 // - any other name (runtimes, database, broker, player, client, agent): only records the call.
@@ -55,6 +55,8 @@ internal static class Program
         File.WriteAllText(Path.Combine(dir, "version.txt"), version);
         using (var brand = Registry.LocalMachine.CreateSubKey(@"Software\Brirarel"))
             brand.SetValue("Version", version);
+        using (var service = Registry.LocalMachine.CreateSubKey(@"System\CurrentControlSet\Services\BrirarelServer"))
+            service.SetValue("ImagePath", Path.Combine(dir, "Lornelio.exe"));
         var data = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         Directory.CreateDirectory(Path.Combine(data, "BrirarelServerConfigs"));
         File.WriteAllText(Path.Combine(data, "BrirarelServerConfigs", "Server.SrvConf"), version);

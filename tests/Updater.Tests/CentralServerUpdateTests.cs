@@ -64,6 +64,7 @@ namespace Updater.Tests
                 Assert.True(File.Exists(Path.Combine(backup, "Configs", "Server.SrvConf")));
                 Assert.True(File.Exists(Path.Combine(backup, "Shortcuts", "Brirarel Server", "Lornelio.lnk")));
                 Assert.Contains(package.Server, File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup3_x64.reg")));
+                Assert.Contains(package.Server, File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup4_x64.reg")));
                 Assert.Equal("cd %~dp0\ncall PelsaTro.exe -serverrevert\n", File.ReadAllText(Path.Combine(package.Dir, "RunRevert.bat")));
             }
         }

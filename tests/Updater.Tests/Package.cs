@@ -70,6 +70,7 @@ namespace Updater.Tests
                     if (name.StartsWith("Brirarel", StringComparison.OrdinalIgnoreCase))
                         key.DeleteSubKeyTree(name);
             Registry.LocalMachine.DeleteSubKeyTree(@"Software\Brirarel", false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"System\CurrentControlSet\Services\BrirarelServer", false);
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\Brirarel", false);
             var data = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             foreach (var dir in new[] { Path.Combine(Path.GetTempPath(), "lornelio"), Path.Combine(data, "BrirarelServerConfigs"),

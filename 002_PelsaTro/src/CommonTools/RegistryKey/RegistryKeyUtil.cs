@@ -157,7 +157,7 @@ namespace CommonTools.RegistryKey
             return GetWindowsUnistallKey(registryKeyLocation, registryWowVersion) + @"\" + BrandName + brandAppName;
         }
 
-        // Software\
+        // System\
         // 
         //     CurrentControlSet\
         //
@@ -173,8 +173,8 @@ namespace CommonTools.RegistryKey
             if (brandAppName.ToLowerInvariant().Contains(BrandName.ToLowerInvariant()))
                 throw new InvalidOperationException("BrandName");
 
-            // This path is built under the Software root, not the System root.
-            var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.Software);
+            // The services key lies under the System root, not the Software root.
+            var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.System);
             var controlSetServicesKey = node + @"\" + CurrentControlSetServicesKey + @"\" + BrandName + brandAppName;
 
             return controlSetServicesKey;
