@@ -10,6 +10,7 @@ using Mallenom.IPL;
 using Recar2.Algorithms;
 using Recar2.Algorithms.UI;
 using Recar2.Core;
+using Recar2.Core.UI;
 using Xunit;
 
 namespace Recar2.Tests
@@ -91,6 +92,13 @@ namespace Recar2.Tests
             Assert.Equal(45, speed.GetSpeedKmh(TimeSpan.FromSeconds(1)), 3);
             Assert.Throws<ArgumentException>(() => speed.Set(true, 30, 30, 10));
             Assert.Throws<ArgumentOutOfRangeException>(() => speed.GetSpeedKmh(TimeSpan.Zero));
+        }
+
+        [Fact]
+        public void SpeedAreaOfAChannelWithNoImageSourceIsNotSetUp()
+        {
+            using (var kernel = KernelOf("<Channels><Channel Id='0' Name='A' Modifiers='SpeedMeasureFactory' /></Channels>"))
+                Assert.Equal(DialogResult.None, kernel.VideoChannels[0].CreateAreaSpeedMeasure().DialogResult);
         }
     }
 }

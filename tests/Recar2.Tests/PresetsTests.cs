@@ -38,11 +38,8 @@ namespace Recar2.Tests
         [Fact]
         public void EditingAPresetAndApplyingChangesTheSourcesPresets()
         {
-            ISetupControl page = null;
-            Assert.True(_source.Services.Invoke<IConfigurationUI>(ui => page = ui.CreateSetupControl()));
-            using (var form = new SetupForm(new[] { page }))
+            using (var form = SetupFormOf(_source))
             {
-                form.Show();
                 Find<TabControl>(form, "_tcSettings").SelectedIndex = 1;
                 Find<ListBox>(form, "_lstPresets").SelectedIndex = 1;
                 Assert.All(new[] { "_cmdAdd", "_cmdEdit", "_cmdRemove" }, link => Assert.True(Find<LinkLabel>(form, link).Bottom <= Find<ListBox>(form, "_lstPresets").Top));
@@ -64,7 +61,7 @@ namespace Recar2.Tests
                 Assert.Equal(2, _source.Parameters.PresetParametersList.Count);
                 Assert.Equal(6f, _source.Parameters.PresetParametersList[1].Gain);
 
-                Assert.True(((SetupForm) form).ApplyAll());
+                Assert.True(form.ApplyAll());
 
                 var preset = _source.Parameters.PresetParametersList[1];
                 Assert.Equal(12f, preset.Gain);
@@ -72,6 +69,65 @@ namespace Recar2.Tests
                 Assert.Equal(5, preset.MotionDetectionDelayFrames);
                 Assert.Equal(2000, preset.ExposureTime);
             }
+        }
+
+        private static SetupForm SetupFormOf<T>(PresetImageSource<T> source) where T : class, IImageSource
+        {
+            ISetupControl page = null;
+            Assert.True(source.Services.Invoke<IConfigurationUI>(ui => page = ui.CreateSetupControl()));
+            var form = new SetupForm(new[] { page });
+            form.Show();
+            return form;
+        }
+
+        private sealed class SourceWithoutSetupPage : IImageSource
+        {
+            public IImageSourceImages Images { get; } = new ImageSourceImages();
+            public ImageSourceServices Services { get; } = new ImageSourceServices();
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void ASourceWithoutASetupPageOfItsOwnIsSetUpThroughItsPresets()
+        {
+            using (var source = new PresetImageSource<SourceWithoutSetupPage>(new SourceWithoutSetupPage()))
+            using (var form = SetupFormOf(source))
+                Assert.True(form.ApplyAll());
+        }
+
+        [Fact]
+        public void BrightnessLimitsStayApartAtTheEndsOfTheirRange()
+        {
+            using (var form = SetupFormOf(_source))
+            {
+                var lower = Find<NumericUpDown>(form, "_numLowerLimit");
+                var upper = Find<NumericUpDown>(form, "_numUpperLimit");
+                lower.Value = 255;
+                Assert.Equal(new[] { 254m, 255m }, new[] { lower.Value, upper.Value });
+                upper.Value = 0;
+                Assert.Equal(new[] { 0m, 1m }, new[] { lower.Value, upper.Value });
+            }
+        }
+
+        [Fact]
+        public void DeleteKeepsTheLastPresetAndAnEmptyAutoAdjustedListKeepsOneActivePreset()
+        {
+            _source.Parameters = new PresetImageSourceParameters(new[] { PresetParameters.Defaults }, false, TimeSpan.FromSeconds(60), 1, 10, 50, 200);
+            using (var form = SetupFormOf(_source))
+            using (var yes = new Timer { Interval = 50 })
+            {
+                // Answers Yes to the removal question, should one be asked.
+                yes.Tick += (s, e) => Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Yes);
+                yes.Start();
+                var list = Find<ListBox>(form, "_lstPresets");
+                list.SelectedIndex = 0;
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new KeyEventArgs(Keys.Delete) });
+                Assert.Single(list.Items);
+            }
+
+            _source.Parameters = new PresetImageSourceParameters(new PresetParameters[0], true, TimeSpan.FromSeconds(60), 2, 10, 50, 200);
+            using (var form = SetupFormOf(_source))
+                Assert.Equal(1m, Find<NumericUpDown>(form, "_numNumberOfPresets").Value);
         }
 
         [Fact]

@@ -149,7 +149,7 @@ namespace Recar2.Controls
             _tooltip.SetLocalizedToolTip(_trkCoefMaxThreshold, LocalizationScope + "trkCoefMaxThresholdTip");
             _tooltip.SetLocalizedToolTip(_cmbMotionDetectMethod, LocalizationScope + "MotionDetectMethodTip");
             _tooltip.SetLocalizedToolTip(_trkCoefMinThreshold, LocalizationScope + "trkCoefMinThresholdTip");
-            _tooltip.SetLocalizedToolTip(_txtCoefMinThreshold, LocalizationScope + "txtCoefMaxThresholdTip");
+            _tooltip.SetLocalizedToolTip(_txtCoefMinThreshold, LocalizationScope + "txtCoefMinThresholdTip");
         }
 
         private void UpdateControls()
@@ -345,12 +345,16 @@ namespace Recar2.Controls
                 _trkCoefMaxThreshold.Enabled = false;
                 _txtCoefMinThreshold.Enabled = false;
                 _txtCoefMaxThreshold.Enabled = false;
+                var oldBitmap = _picMotionGraph.Image;
                 _picMotionGraph.Image = null;
+                oldBitmap?.Dispose();
                 _picMotionGraph.Enabled = false;
                 _btnDetail.Enabled = false;
             }
 
-            Modify();
+            // Loading saved values through UpdateControls is no user modification.
+            if (!_updating)
+                Modify();
         }
     }
 }

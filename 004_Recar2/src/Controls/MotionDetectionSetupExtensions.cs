@@ -37,8 +37,7 @@ internal static class MotionDetectionSetupExtensions
     Verify.Argument.IsNotNull(track, nameof(track));
     Verify.Argument.IsInRange(.0M, value, 1.0M, nameof(value));
 
-    // The cast truncates toward zero, so with range 0..7 the value 0.5 gives 3, not 4, and a
-    // get/set round trip can move the thumb down one step.
-    track.Value = (int) (value * ((decimal) track.Maximum - track.Minimum)) + track.Minimum;
+    // Rounded to the nearest step, so a get/set round trip keeps the thumb where it was.
+    track.Value = (int) Math.Round(value * ((decimal) track.Maximum - track.Minimum)) + track.Minimum;
   }
 }

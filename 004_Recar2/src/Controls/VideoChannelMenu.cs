@@ -309,14 +309,14 @@ namespace Recar2.Controls
                 SetupVideoTransformationItem.Enabled = true;
                 SetupAlgorithmsItem.Enabled = channel.Intended != ChannelIntend.OffLine;
 
-                // Only a channel that has a process unit with a decision modifier provider
-                // refreshes the flag; any other channel keeps the value from the previously shown
-                // channel, so speed measure setup can stay enabled or disabled according to an
-                // older channel.
+                // A channel without a process unit or decision modifier provider has no speed
+                // measure modifier.
                 if (channel?.ProcessUnit?.DecisionModifierProvider is { } modifierProvider)
                 {
                     _speedMeasureModifierEnabled = modifierProvider.CheckModifier("SpeedMeasureFactory");
                 }
+                else
+                    _speedMeasureModifierEnabled = false;
 
 	            // Speed measure setup needs both a live channel and the "SpeedMeasureFactory"
 	            // modifier; OnOpened recomputes it from the video source and the same cached flag.
@@ -363,9 +363,10 @@ namespace Recar2.Controls
             SetupVideoSourceItem.Enabled = hasVideoSource;
             SetupVideoTransformationItem.Enabled = hasVideoSource;
             // The cached modifier flag is reused here, so the item is enabled only if the last
-            // refresh in UpdateItemStates found the modifier and the channel has an image source
-            // right now.
-            SetupSpeedMeasureItem.Enabled = hasVideoSource && _speedMeasureModifierEnabled;
+            // refresh in UpdateItemStates found the modifier and the channel is not offline and
+            // has an image source right now.
+            SetupSpeedMeasureItem.Enabled = hasVideoSource && _speedMeasureModifierEnabled &&
+                VideoChannel.Intended != ChannelIntend.OffLine;
             // Plate size setup is recomputed from the channel intent only; an offline channel
             // keeps it disabled even when it has a video source.
             SetupPlateSizeItem.Enabled = VideoChannel != null && VideoChannel.Intended != ChannelIntend.OffLine;

@@ -193,9 +193,12 @@ namespace Recar2.Onvif
 			// servers do not answer.
 			request.ServicePoint.Expect100Continue = false;
 			AccessCredentials.Authorize(request);
+			// A copy is returned, since a bitmap read from a stream needs that stream for its whole
+			// life.
 			using (System.Net.WebResponse response = await request.GetResponseAsync().ConfigureAwait(false))
 			using (Stream stream = response.GetResponseStream())
-				return new System.Drawing.Bitmap(stream);
+			using (var image = new System.Drawing.Bitmap(stream))
+				return new System.Drawing.Bitmap(image);
 		}
 	}
 }

@@ -88,9 +88,10 @@ namespace Recar2.Onvif
 
 		private void ReleaseResources()
 		{
-			_allocator.Dispose();
-			_fpsCounter.Dispose();
+			// The player goes first, so no frame it decodes is allocated from a released allocator.
 			_player.Dispose();
+			_fpsCounter.Dispose();
+			_allocator.Dispose();
 		}
 
 		private void OnFrameReceived(IReadOnlyReference<ImageData> frameImageData, Mallenom.Framework.IMetadataProvider frameMetadataProvider)

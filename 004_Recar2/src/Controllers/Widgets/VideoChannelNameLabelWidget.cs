@@ -40,6 +40,7 @@ namespace Recar2.Controllers.Widgets
                 if (!object.Equals(_font, value))
                 {
                     _font = value;
+                    _cachedTextWidth = -1;
                     Invalidate();
                 }
             }
@@ -116,8 +117,8 @@ namespace Recar2.Controllers.Widgets
 
                 var font = Font;
 
-                // The width is measured with the font in use at the time; a later font change does
-                // not clear the cache.
+                // The width is measured with the font in use at the time; a font change clears the
+                // cache.
                 if (_cachedTextWidth < 0)
                 {
                     _cachedTextWidth = TextRenderer.MeasureText(graphics, text, font).Width;

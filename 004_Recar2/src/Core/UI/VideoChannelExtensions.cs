@@ -151,10 +151,11 @@ namespace Recar2.Core.UI
         {
             Argument.IsNotNull(videoChannel, nameof(videoChannel));
 
-            var images = videoChannel.ImageSource.Images;
+            var images = videoChannel.ImageSource?.Images;
 
-            // Stays null if the configuration is missing or building the control fails. Either way
-            // the method returns DialogResult.None and nothing changes.
+            // Stays null if the configuration is missing or building the control fails (as it does
+            // for a channel with no image source). Either way the method returns DialogResult.None
+            // and nothing changes.
             ISetupControl setupControl = null;
 
             try

@@ -65,7 +65,7 @@ namespace Recar2.Core.FramePresets.UI {
                 _originalSourceSetupControl = svc.CreateSetupControl() as CommonSetupControl;
             });
             // The created control is used only if it is a CommonSetupControl. Otherwise the
-            // original settings tab stays empty.
+            // original settings tab stays empty and the calls below pass it by.
             if (hasConfigurationUI && _originalSourceSetupControl is not null) {
                 _originalSourceSetupControl.Dock = DockStyle.Fill;
                 _tpOriginalSetupControl.Controls.Add(_originalSourceSetupControl);
@@ -73,7 +73,8 @@ namespace Recar2.Core.FramePresets.UI {
             // Edits in either child mark this control as modified, so the host knows there is
             // something to apply.
             _presetsSetupControl.Modified += OnModify;
-            _originalSourceSetupControl.Modified += OnModify;
+            if (_originalSourceSetupControl is not null)
+                _originalSourceSetupControl.Modified += OnModify;
         }
         /// <summary>
         /// Forwards a child's modification to this control's own modified state.
@@ -89,7 +90,8 @@ namespace Recar2.Core.FramePresets.UI {
                 // Detaches the handlers attached in the constructor so the children no longer call
                 // back into this control.
                 _presetsSetupControl.Modified -= OnModify;
-                _originalSourceSetupControl.Modified -= OnModify;
+                if (_originalSourceSetupControl is not null)
+                    _originalSourceSetupControl.Modified -= OnModify;
             }
             base.Dispose(disposing);
         }
@@ -101,7 +103,7 @@ namespace Recar2.Core.FramePresets.UI {
             // Each lifecycle step runs on this control first, then on the presets control, then on
             // the original control.
             _presetsSetupControl.AfterSetup();
-            _originalSourceSetupControl.AfterSetup();
+            _originalSourceSetupControl?.AfterSetup();
         }
         /// <summary>
         /// Переносит вводимую конфигурацию в источник видео
@@ -110,14 +112,14 @@ namespace Recar2.Core.FramePresets.UI {
         /// Значение <see langword="true" />, если передача выполнена успешно; значение <see langword="false" /> в противном случае
         /// </returns>
         protected override bool InternalApply() =>
-            _presetsSetupControl.Apply() && _originalSourceSetupControl.Apply();
+            _presetsSetupControl.Apply() && (_originalSourceSetupControl?.Apply() ?? true);
         /// <summary>
         /// Вызывается перед применением настройки.
         /// </summary>
         protected override void InternalBeforeSetup() {
             base.InternalBeforeSetup();
             _presetsSetupControl.BeforeSetup();
-            _originalSourceSetupControl.BeforeSetup();
+            _originalSourceSetupControl?.BeforeSetup();
         }
         /// <summary>
         /// Вызывается, когда контрол теряет видимость
@@ -125,7 +127,7 @@ namespace Recar2.Core.FramePresets.UI {
         protected override void InternalControlHide() {
             base.InternalControlHide();
             _presetsSetupControl.ControlHide();
-            _originalSourceSetupControl.ControlHide();
+            _originalSourceSetupControl?.ControlHide();
         }
         /// <summary>
         /// Вызывается, когда контрол становится видимым
@@ -133,7 +135,7 @@ namespace Recar2.Core.FramePresets.UI {
         protected override void InternalControlShow() {
             base.InternalControlShow();
             _presetsSetupControl.ControlShow();
-            _originalSourceSetupControl.ControlShow();
+            _originalSourceSetupControl?.ControlShow();
         }
         /// <summary>
         /// Вызывается при установке настроек по умолчанию
@@ -143,7 +145,7 @@ namespace Recar2.Core.FramePresets.UI {
             // Defaults are reset on both tabs together, so presets and source settings never mix
             // old and default values.
             _presetsSetupControl.SetDefaults();
-            _originalSourceSetupControl.SetDefaults();
+            _originalSourceSetupControl?.SetDefaults();
         }
         /// <summary>
         /// Перенос свойств объекта на изображения формы
@@ -152,7 +154,7 @@ namespace Recar2.Core.FramePresets.UI {
             base.InternalUpdateControl();
             // Refreshes both children from their sources after this control's own refresh.
             _presetsSetupControl.UpdateControl();
-            _originalSourceSetupControl.UpdateControl();
+            _originalSourceSetupControl?.UpdateControl();
         }
 
         #region Windows Form Designer generated code

@@ -290,16 +290,17 @@ namespace Recar2.Core.FramePresets.UI
             // Both handlers on this control re-raise ValueChanged when they correct a value. The
             // corrected value then takes the else branch, which calls Modify. So a clamp still
             // marks the page modified, one event later.
-            if (_numNumberOfPresets.Value > _controllers.Count)
+            if (_numNumberOfPresets.Value > Math.Max(_controllers.Count, _numNumberOfPresets.Minimum))
             {
-                _numNumberOfPresets.Value = _controllers.Count;
+                _numNumberOfPresets.Value = Math.Max(_controllers.Count, _numNumberOfPresets.Minimum);
             }
         }
 
         private void OnListBoxPresetsKeyDown(object sender, KeyEventArgs e)
         {
-            // The Delete key takes the same confirmed path as the Remove link.
-            if (e.KeyCode == Keys.Delete)
+            // The Delete key takes the same confirmed path as the Remove link, and only while that
+            // link is enabled.
+            if (e.KeyCode == Keys.Delete && _cmdRemove.Enabled)
             {
                 RemoveSelectedPreset();
             }
@@ -370,12 +371,13 @@ namespace Recar2.Core.FramePresets.UI
 
         private void OnNumNumberOfPresetsValueChanged(object sender, EventArgs e)
         {
-            // The active preset count may not exceed the number of presets in the list. For
-            // example, with 3 presets and a value of 5, the value is set to 3. That re-enters this
-            // handler, which then calls Modify.
-            if (_numNumberOfPresets.Value > _controllers.Count)
+            // The active preset count may not exceed the number of presets in the list, nor go
+            // below the box's minimum of 1 when the list is empty. For example, with 3 presets and
+            // a value of 5, the value is set to 3. That re-enters this handler, which then calls
+            // Modify.
+            if (_numNumberOfPresets.Value > Math.Max(_controllers.Count, _numNumberOfPresets.Minimum))
             {
-                _numNumberOfPresets.Value = _controllers.Count;
+                _numNumberOfPresets.Value = Math.Max(_controllers.Count, _numNumberOfPresets.Minimum);
             }
             else
                 Modify();
@@ -385,10 +387,13 @@ namespace Recar2.Core.FramePresets.UI
         {
             // Keeps the lower limit strictly below the upper limit. For example, lower 10 and
             // upper 10 moves upper to 11. Setting upper raises its own ValueChanged, whose handler
-            // calls Modify.
+            // calls Modify. At the upper limit's maximum the lower limit steps back below it.
             if (_numLowerLimit.Value >= _numUpperLimit.Value)
             {
-                _numUpperLimit.Value = _numLowerLimit.Value + 1;
+                if (_numLowerLimit.Value < _numUpperLimit.Maximum)
+                    _numUpperLimit.Value = _numLowerLimit.Value + 1;
+                else
+                    _numLowerLimit.Value = _numUpperLimit.Maximum - 1;
             }
             else
                 Modify();
@@ -397,10 +402,14 @@ namespace Recar2.Core.FramePresets.UI
         private void OnNumUpperLimitValueChanged(object sender, EventArgs e)
         {
             // Mirror of the lower-limit rule. For example, upper 10 and lower 10 moves lower to 9.
-            // The lower handler then runs and calls Modify.
+            // The lower handler then runs and calls Modify. At the lower limit's minimum the upper
+            // limit steps back above it.
             if (_numUpperLimit.Value <= _numLowerLimit.Value)
             {
-                _numLowerLimit.Value = _numUpperLimit.Value - 1;
+                if (_numUpperLimit.Value > _numLowerLimit.Minimum)
+                    _numLowerLimit.Value = _numUpperLimit.Value - 1;
+                else
+                    _numUpperLimit.Value = _numLowerLimit.Minimum + 1;
             }
             else
                 Modify();
