@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using DorsaRel;
 using DorsaRel.CentralServerUpdate;
+using UpdaterCommon;
 using Xunit;
 
 namespace Updater.Tests
@@ -65,8 +68,29 @@ namespace Updater.Tests
                 Assert.True(File.Exists(Path.Combine(backup, "Shortcuts", "Brirarel Server", "Lornelio.lnk")));
                 Assert.Contains(package.Server, File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup3_x64.reg")));
                 Assert.Contains(package.Server, File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup4_x64.reg")));
-                Assert.Equal("cd %~dp0\ncall PelsaTro.exe -serverrevert\n", File.ReadAllText(Path.Combine(package.Dir, "RunRevert.bat")));
+                Assert.Equal("cd /d %~dp0\ncall PelsaTro.exe -serverrevert\n", File.ReadAllText(Path.Combine(package.Dir, "RunRevert.bat")));
             }
+        }
+
+        private sealed class RecordingProcessService : IProcessService
+        {
+            public readonly List<string> Calls = new List<string>();
+            public Process[] GetProcessesByPath(string searchPath) => new Process[0];
+            public bool LaunchManagedProgram(string pname, string pargs, bool waitExit) { Calls.Add(pargs); return true; }
+            public ProgramResult LaunchProgram(string path, string arguments, int timeoutMs) => null;
+            public int LaunchProgram(string pname, string pargs, bool waitExit, int timeOut = 60000) => 0;
+            public Process[] GetProcessesByNameTemplate(string nameTemplate, string excludeProcessNameTemplate) => new Process[0];
+        }
+
+        [Fact]
+        public void RegistryRestorePicksTheViewByTheFileNameNotItsFolder()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "x64-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "RegistryBackup0_x32.reg"), "");
+            var service = new RecordingProcessService();
+            new RegistryBackuper(service).RestoreRegistryFromBackup(folder);
+            Directory.Delete(folder, true);
+            Assert.EndsWith("/reg:32", service.Calls.Single());
         }
 
         [Fact]

@@ -160,9 +160,9 @@ namespace DorsaRel.CentralServerUpdate
 
                 using (var sw = File.CreateText(revertScriptPath))
                 {
-                    // %~dp0 switches to the folder of the batch file, so the relative AppName
-                    // resolves next to it whatever the caller's working directory.
-                    sw.WriteLine("cd %~dp0");
+                    // %~dp0 switches to the folder of the batch file, and /d to its drive, so the
+                    // relative AppName resolves next to it whatever the caller's working directory.
+                    sw.WriteLine("cd /d %~dp0");
                     sw.WriteLine("call " + SysPaths.AppName + " -serverrevert");
                 }
 

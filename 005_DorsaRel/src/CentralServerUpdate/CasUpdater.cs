@@ -652,7 +652,7 @@ namespace DorsaRel.CentralServerUpdate
             catch (Exception e)
             {
                 Logger.LogError(e, "An error occurred while trying to create a new version for a reverse on the way '" + _newBackupFolderPath +
-                                        $"'.Or copy CAS updater from {SysPaths.ExecutablePathWithName} in " + Path.Combine(_newBackupFolderPath, SysPaths.AppName));
+                                        $"'.Or copy CAS updater from {SysPaths.ExecutablePathWithName} in " + Path.Combine(_newBackupFolderPath ?? string.Empty, SysPaths.AppName));
             }
         }
 

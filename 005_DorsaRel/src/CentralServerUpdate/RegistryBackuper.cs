@@ -89,7 +89,7 @@ namespace DorsaRel.CentralServerUpdate
 			{
 				// The view is chosen from the file name, so a backup file must keep "x64" or "x32"
 				// in its name; any name without "x64" is imported as 32-bit.
-				bool is64 = regFile.Contains("x64");
+				bool is64 = Path.GetFileName(regFile).Contains("x64");
 				Logger.WriteToLog($"Restoring the registry branch backup from the file {regFile}.");
 				if (is64)
 				{

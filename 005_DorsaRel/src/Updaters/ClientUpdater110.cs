@@ -211,6 +211,10 @@ namespace DorsaRel.Updaters
                     Logger.WriteToLog(e, "Kill process error");
                     throw;
                 }
+                finally
+                {
+                    process.Dispose();
+                }
             }
         }
 
@@ -247,6 +251,7 @@ namespace DorsaRel.Updaters
                         catch (Exception e)
                         {
                             Logger.WriteToLog(e, "Failed to get process information");
+                            process.Dispose();
                         }
                     }
                 }

@@ -271,7 +271,7 @@ namespace DorsaRel.Updaters
             {
                 var regPath = RegistryKeyUtil.GetSoftwareKey("Microsoft\\Windows\\CurrentVersion\\RunOnce", RegistryKeyLocation.Default);
                 // OpenSubKey returns null when the key does not exist; it does not create it.
-                RegistryKey key = Registry.CurrentUser.OpenSubKey(regPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                using RegistryKey key = Registry.CurrentUser.OpenSubKey(regPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
 
                 if (key == null)
                 {

@@ -35,6 +35,7 @@ namespace DorsaRel.Updaters
                         catch (Exception e)
                         {
                             Logger.WriteToLog("Error processing the process: " + e.Message);
+                            pr.Dispose();
                         }
                     }
                 }
@@ -89,10 +90,12 @@ namespace DorsaRel.Updaters
 
                 if (!process.WaitForExit(timeoutMs))
                 {
-                    // After Kill, ExitCode is read without waiting again, which can throw if the
-                    // process has not fully exited yet.
                     process.Kill();
                 }
+
+                // Waits for the killed process to exit and for the output read to its end, so
+                // ExitCode can be read and no last lines are missing.
+                process.WaitForExit();
 
                 return new ProgramResult(process.ExitCode, outputBuilder.ToString(), errorOutputBuilder.ToString());
             }
@@ -138,20 +141,27 @@ namespace DorsaRel.Updaters
         public Process[] GetProcessesByNameTemplate(string nameTemplate, string excludeProcessNameTemplate)
         {
             var lprocess = Process.GetProcesses();
-            var currentProcessName = Process.GetCurrentProcess().ProcessName;
+            string currentProcessName;
+            using (var currentProcess = Process.GetCurrentProcess())
+                currentProcessName = currentProcess.ProcessName;
 
             // Substring match is case-sensitive. The current process, names containing the
-            // exclusion pattern and processes that ended before their name could be read are left out.
+            // exclusion pattern and processes that ended before their name could be read are left
+            // out and released.
             return lprocess
                 .Where(process =>
                 {
                     try
                     {
-                        return process.ProcessName.Contains(nameTemplate) &&
+                        var matches = process.ProcessName.Contains(nameTemplate) &&
                             process.ProcessName != currentProcessName && !process.ProcessName.Contains(excludeProcessNameTemplate);
+                        if (!matches)
+                            process.Dispose();
+                        return matches;
                     }
                     catch (InvalidOperationException)
                     {
+                        process.Dispose();
                         return false;
                     }
                 })

@@ -63,17 +63,20 @@ namespace DorsaRel.Utils
                 // C:\RabbitMQ\rabbitmq_server-3.8.9.
                 Environment.SetEnvironmentVariable("RABBITMQ_HOME", rabbitMqHome, EnvironmentVariableTarget.Machine);
 
-                // Added unexpanded, so the machine PATH follows later changes to RABBITMQ_HOME.
+                // Added unexpanded, so the machine PATH follows later changes to RABBITMQ_HOME. The
+                // machine PATH is read and written unexpanded, as an expandable string, so that
+                // Windows expands its references.
                 var toAdd = @"%RABBITMQ_HOME%\sbin";
-                var path = Environment.GetEnvironmentVariable("PATH", EnvironmentVariableTarget.Machine)??string.Empty;
+                using var environmentKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment", true);
+                var path = (string) environmentKey.GetValue("Path", string.Empty, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 
                 // A plain substring test keeps repeated runs from appending the entry twice.
                 if (!path.Contains(toAdd))
                 {
-                    Environment.SetEnvironmentVariable("PATH", path + ";" + toAdd, EnvironmentVariableTarget.Machine);
-                    // The process PATH is rebuilt from the machine PATH, replacing whatever this
-                    // process had before.
-                    Environment.SetEnvironmentVariable("PATH", path + ";" + toAdd, EnvironmentVariableTarget.Process);
+                    environmentKey.SetValue("Path", path + ";" + toAdd, RegistryValueKind.ExpandString);
+                    // The process PATH is rebuilt from the machine PATH, expanded, replacing
+                    // whatever this process had before.
+                    Environment.SetEnvironmentVariable("PATH", Environment.ExpandEnvironmentVariables(path) + ";" + rabbitMqHome + "\\sbin", EnvironmentVariableTarget.Process);
                 }
 
                 // Waits up to one hour for the plugin tool to finish.
