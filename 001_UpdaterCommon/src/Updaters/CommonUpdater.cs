@@ -50,8 +50,7 @@ namespace UpdaterCommon.Updaters
 				throw new Exception("Too much exe files is incomprehensible to run");
 			}
 
-			string installerPath = Path.Combine(AppPath, openFiles[0]);
-			return installerPath;
+			return Path.Combine(AppPath, openFiles[0]);
 		}
 		protected static void WriteToLog(string str)
 		{
@@ -106,7 +105,6 @@ namespace UpdaterCommon.Updaters
 							// This branch reads Port, so -port must come before
 							// -connectionprotocol. With protocol 1 the given port is used as the
 							// SSL port.
-							NetworkProtocol = 0;
 							int.TryParse(args[i], out NetworkProtocol);
 							if (NetworkProtocol == 1)
 							{

@@ -131,7 +131,7 @@ namespace UpdaterCommon.Updaters
 		public int UpdateNvrServer()
 		{
 			// Остнавливаем службу на случай если сервер будет работать как служба а приложение с окном отключено
-			SeviceStoper("Lornelio");
+			StopServices("Lornelio");
 			bool retryError;
 			try
 			{
@@ -162,10 +162,7 @@ namespace UpdaterCommon.Updaters
 								}
 								catch (Exception) { }
 							}
-							Thread.Sleep(250);
-							Thread.Sleep(250);
-							Thread.Sleep(250);
-							Thread.Sleep(250);
+							Thread.Sleep(1000);
 						}
 						arrProcess = ProcessService.GetProcessesByPath(Destinationfolder);
 						retryCount++;
@@ -189,10 +186,7 @@ namespace UpdaterCommon.Updaters
 						Logger.WriteToLog(ex, "Error during attempt to restart the car.");
 					}
 				}
-				Thread.Sleep(250);
-				Thread.Sleep(250);
-				Thread.Sleep(250);
-				Thread.Sleep(250);
+				Thread.Sleep(1000);
 
 				bool hasLockedFiles = false;
 
@@ -240,10 +234,7 @@ namespace UpdaterCommon.Updaters
 				if (FileUtils.CopyFolder(_sourcefolder, Destinationfolder))
 				{
 					Logger.WriteToLog($"Copying the files of the new version has been successfully completed.");
-					Thread.Sleep(250);
-					Thread.Sleep(250);
-					Thread.Sleep(250);
-					Thread.Sleep(250);
+					Thread.Sleep(1000);
 
 					PlatformSpecificUpdate();
 
@@ -277,10 +268,7 @@ namespace UpdaterCommon.Updaters
 				Logger.WriteToLog(FileUtils.CopyFolder(_backupfolder, Destinationfolder) 
                     ? "Successful attempt to restore old files."
                     : "Unsuccessful attempt to restore old files.");
-				Thread.Sleep(250);
-				Thread.Sleep(250);
-				Thread.Sleep(250);
-				Thread.Sleep(250);
+				Thread.Sleep(1000);
 
 				Logger.WriteToLog($"We are trying to start the server (version before the update).");
 				Logger.WriteToLog(ProcessService.LaunchManagedProgram(ProgramName, ProgramArgs, false)
@@ -299,7 +287,7 @@ namespace UpdaterCommon.Updaters
 		/// Stops services named after every process whose name contains the given text. The loop
 		/// ends only by the 30 s timeout, since the process list is never refreshed.
 		/// </summary>
-		public static void SeviceStoper(string name)
+		public static void StopServices(string name)
 		{
 			TimeSpan timeout = TimeSpan.FromSeconds(30.0);
 			var watch = new Stopwatch();
