@@ -29,7 +29,7 @@ namespace DorsaRel
 
                 // NVR mode uses an empty mutex name. Otherwise args[0] names the mutex, so
                 // concurrent runs with the same first argument are held off.
-                MutexHelper.CheckMutex(args.Contains("-nvrmode") == true ? string.Empty : args[0]);
+                MutexHelper.CheckMutex(args.Contains("-nvrmode") ? string.Empty : args[0]);
 
                 // The log is initialized from args[0], so logging before this line is not
                 // possible.
@@ -42,7 +42,7 @@ namespace DorsaRel
                 var processService = new ProcessServiceWindows();
 
                 // The NVR branch is checked first and takes priority over every other switch.
-                if (args.Contains("-nvrmode") == true)
+                if (args.Contains("-nvrmode"))
                 {
                     Logger.WriteToLog("Switch to the NVR update branch");
                     return new NvrServerUpdaterWindows(args, processService).UpdateNvrServer();

@@ -150,55 +150,55 @@ namespace DorsaRel
                 // reader.
                 var exePath =
                     WinRegistryHelper.ReadRegHklmValue(RegistryKeyUtil
-                        .GetWindowsUnistallKey("Server_is1", RegistryKeyLocation.Default, RegistryWowVersion.Default),
+                        .GetWindowsUninstallKey("Server_is1", RegistryKeyLocation.Default, RegistryWowVersion.Default),
                         "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklm64Value(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Server(x64)_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Server(x64)_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklmValue(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Standalone_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Standalone_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklm64Value(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Standalone(x64)_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Standalone(x64)_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklm64Value(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Standalone_Ultra_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Standalone_Ultra_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklm64Value(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Standalone(x64)_Ultra_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Standalone(x64)_Ultra_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklm64Value(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Server_Ultra_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Server_Ultra_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 
                 if (String.IsNullOrEmpty(exePath))
                     exePath =
                         WinRegistryHelper.ReadRegHklm64Value(RegistryKeyUtil
-                            .GetWindowsUnistallKey("Server(x64)_Ultra_is1", RegistryKeyLocation.Default,
+                            .GetWindowsUninstallKey("Server(x64)_Ultra_is1", RegistryKeyLocation.Default,
                                 RegistryWowVersion.Default),
                             "InstallLocation");
 

@@ -295,7 +295,7 @@ namespace DorsaRel.CentralServerUpdate
             registryLogger.LogRegistryHkcuBranch(RegistryKeyUtil.GetSimpleBrandKey());
             registryLogger.LogRegistryHklmBranch(RegistryKeyUtil.GetSimpleBrandKey());
             registryLogger.LogRegistryHklmBranch(RegistryKeyUtil.GetWindowsRunKey());
-            registryLogger.LogRegistryHklmBranch(RegistryKeyUtil.GetWindowsUnistallKey());
+            registryLogger.LogRegistryHklmBranch(RegistryKeyUtil.GetWindowsUninstallKey());
             registryLogger.LogRegistryHklmBranch(RegistryKeyUtil.GetControlSetServicesKey("Server"));
         }
     }

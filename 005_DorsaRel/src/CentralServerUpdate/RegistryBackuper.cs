@@ -25,7 +25,7 @@ namespace DorsaRel.CentralServerUpdate
 			                                                CommonTools.RegistryKey.RegistryKeyUtil.GetWindowsRunKey(
 				                                                CommonTools.RegistryKey.RegistryKeyLocation.Hklm,
 				                                                CommonTools.RegistryKey.RegistryWowVersion.Default),
-			                                                CommonTools.RegistryKey.RegistryKeyUtil.GetWindowsUnistallKey(
+			                                                CommonTools.RegistryKey.RegistryKeyUtil.GetWindowsUninstallKey(
 				                                                CommonTools.RegistryKey.RegistryKeyLocation.Hklm,
 				                                                CommonTools.RegistryKey.RegistryWowVersion.Default),
 			                                                CommonTools.RegistryKey.RegistryKeyUtil.GetControlSetServicesKey(
@@ -138,7 +138,7 @@ namespace DorsaRel.CentralServerUpdate
 
 			registryLogger.LogRegistryHklmBranch(CommonTools.RegistryKey.RegistryKeyUtil.GetWindowsRunKey());
 
-			registryLogger.LogRegistryHklmBranch(CommonTools.RegistryKey.RegistryKeyUtil.GetWindowsUnistallKey());
+			registryLogger.LogRegistryHklmBranch(CommonTools.RegistryKey.RegistryKeyUtil.GetWindowsUninstallKey());
 
 			registryLogger.LogRegistryHklmBranch(CommonTools.RegistryKey.RegistryKeyUtil.GetControlSetServicesKey("Server"));
 		}

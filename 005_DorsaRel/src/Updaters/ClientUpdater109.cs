@@ -103,7 +103,7 @@ namespace DorsaRel.Updaters
             WriteToLog("On WinXp trying to remove 1.9 Client");
 
             // The "_is1" suffix is appended to the client id to form the uninstall key name.
-            var regString = RegistryKeyUtil.GetWindowsUnistallKey(clientAppId + "_is1", RegistryKeyLocation.Default, RegistryWowVersion.Default);
+            var regString = RegistryKeyUtil.GetWindowsUninstallKey(clientAppId + "_is1", RegistryKeyLocation.Default, RegistryWowVersion.Default);
             var uninstal = WinRegistryHelper.ReadRegHklmValue(regString, "UninstallString");
             
             // Looks in HKLM first and falls back to HKCU.

@@ -26,7 +26,7 @@ namespace DorsaRel.Utils
         {
             foreach (var appId in appIds)
             {
-                var key = RegistryKeyUtil.GetWindowsUnistallKey(appId, RegistryKeyLocation.Default, RegistryWowVersion.Default);
+                var key = RegistryKeyUtil.GetWindowsUninstallKey(appId, RegistryKeyLocation.Default, RegistryWowVersion.Default);
                 var language = WinRegistryHelper.ReadRegHklmValue(key, LanguageValueName)
                                ?? WinRegistryHelper.ReadRegHklm64Value(key, LanguageValueName)
                                ?? WinRegistryHelper.ReadHkcuValue(key, LanguageValueName);

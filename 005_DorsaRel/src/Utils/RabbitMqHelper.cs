@@ -45,7 +45,7 @@ namespace DorsaRel.Utils
                 UpdateErlangCookieFiles();
                 // ReadRegHklmValue lower-cases the result, so the version appended to the folder
                 // name is lower case.
-                var version = WinRegistryHelper.ReadRegHklmValue(RegistryKeyUtil.GetWindowsUnistallKey(RegistryKeyLocation.Default, RegistryWowVersion.Wow) + "\\RabbitMQ",
+                var version = WinRegistryHelper.ReadRegHklmValue(RegistryKeyUtil.GetWindowsUninstallKey(RegistryKeyLocation.Default, RegistryWowVersion.Wow) + "\\RabbitMQ",
                     "DisplayVersion");
 
                 string rabbitMqDir = RegistryKeyUtil.GetSoftwareKey("Wow6432Node");

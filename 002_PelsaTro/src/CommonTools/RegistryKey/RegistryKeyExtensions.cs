@@ -18,7 +18,7 @@ namespace CommonTools.RegistryKey
                 case RegistryKeyLocation.Default:
                     return ToNode(registryKeyLocationMode) ?? "";
                 case RegistryKeyLocation.Hkcu:
-                    return "HKCU\\" + ToNode(registryKeyLocationMode); ;
+                    return "HKCU\\" + ToNode(registryKeyLocationMode);
                 case RegistryKeyLocation.Hklm:
                     return "HKLM\\" + ToNode(registryKeyLocationMode);
                 default:

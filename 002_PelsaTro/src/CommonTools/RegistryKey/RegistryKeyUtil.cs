@@ -12,7 +12,7 @@ namespace CommonTools.RegistryKey
         private const String LocalizedBrandName = "Brirarel";
 
         private const String CurrentVersionRunKey = "Microsoft\\Windows\\CurrentVersion\\Run";
-        private const String CurrentVersionUnistallKey = "Microsoft\\Windows\\CurrentVersion\\Uninstall";
+        private const String CurrentVersionUninstallKey = "Microsoft\\Windows\\CurrentVersion\\Uninstall";
         private const String CurrentControlSetServicesKey = "CurrentControlSet\\Services";
         private const String CurrentVersionPoliciesKey = "Microsoft\\Windows\\CurrentVersion\\Policies";
         private const String CurrentVersionWinLogonKey = "Microsoft\\Windows NT\\CurrentVersion\\Winlogon";
@@ -35,9 +35,7 @@ namespace CommonTools.RegistryKey
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.Software);
             // An empty additionalPath yields just Software\Brirarel, with no trailing backslash.
             var additionalPathChecked = !String.IsNullOrEmpty(additionalPath) ? @"\" + additionalPath : String.Empty;
-            var brandKey = node + @"\" + BrandName + additionalPathChecked;
-
-            return brandKey;
+            return node + @"\" + BrandName + additionalPathChecked;
         }
 
         // 'Software\'
@@ -61,9 +59,7 @@ namespace CommonTools.RegistryKey
             var node = registryKeyLocation.ToNode(registryKeyLocationMode);
             // The brand appears twice, the second time joined to the app name with no separator.
             // For example, "Server" gives Software\Brirarel\BrirarelServer.
-            var brandKey = node + @"\" + BrandName + @"\" + BrandName + brandAppName;
-
-            return brandKey;
+            return node + @"\" + BrandName + @"\" + BrandName + brandAppName;
         }
 
         /// <summary>
@@ -78,9 +74,7 @@ namespace CommonTools.RegistryKey
             // This call uses the System mode, unlike the other builders.
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.System);
             var additionalPathChecked = !String.IsNullOrEmpty(additionalPath) ? @"\" + additionalPath : String.Empty;
-            var systemKey = node + additionalPathChecked;
-
-            return systemKey;
+            return node + additionalPathChecked;
         }
 
         // Software\
@@ -101,9 +95,7 @@ namespace CommonTools.RegistryKey
             var wowNode = registryWowVersion.ToNode();
             // wowNode is either empty or ends in a backslash, so no separator is added after it.
             // For example, Wow gives Software\Wow6432Node\Microsoft\Windows\CurrentVersion\Run.
-            var windowsRunKey = node + @"\" + wowNode + CurrentVersionRunKey;
-
-            return windowsRunKey;
+            return node + @"\" + wowNode + CurrentVersionRunKey;
         }
 
         // Software\
@@ -118,15 +110,13 @@ namespace CommonTools.RegistryKey
         //
         //                 Uninstall
         //
-        public static String GetWindowsUnistallKey(RegistryKeyLocation registryKeyLocation = RegistryKeyLocation.Default, RegistryWowVersion registryWowVersion = RegistryWowVersion.Default)
+        public static String GetWindowsUninstallKey(RegistryKeyLocation registryKeyLocation = RegistryKeyLocation.Default, RegistryWowVersion registryWowVersion = RegistryWowVersion.Default)
         {
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.Software);
             var wowNode = registryWowVersion.ToNode();
             // Uses the same composition as the Run key. Default WOW gives
             // Software\Microsoft\Windows\CurrentVersion\Uninstall.
-            var windowsUninstallKey = node + @"\" + wowNode + CurrentVersionUnistallKey;
-
-            return windowsUninstallKey;
+            return node + @"\" + wowNode + CurrentVersionUninstallKey;
         }
 
         // Software\
@@ -143,7 +133,7 @@ namespace CommonTools.RegistryKey
         //
         //                    Brirarel*
         //
-        public static String GetWindowsUnistallKey(String brandAppName, RegistryKeyLocation registryKeyLocation = RegistryKeyLocation.Default, RegistryWowVersion registryWowVersion = RegistryWowVersion.Default)
+        public static String GetWindowsUninstallKey(String brandAppName, RegistryKeyLocation registryKeyLocation = RegistryKeyLocation.Default, RegistryWowVersion registryWowVersion = RegistryWowVersion.Default)
         {
             // The app name becomes the uninstall subkey suffix after the brand.
             if (String.IsNullOrEmpty(brandAppName))
@@ -154,7 +144,7 @@ namespace CommonTools.RegistryKey
 
             // The brand and app name are joined directly. For example, "Server_is1" gives
             // ...\Uninstall\BrirarelServer_is1.
-            return GetWindowsUnistallKey(registryKeyLocation, registryWowVersion) + @"\" + BrandName + brandAppName;
+            return GetWindowsUninstallKey(registryKeyLocation, registryWowVersion) + @"\" + BrandName + brandAppName;
         }
 
         // System\
@@ -175,9 +165,7 @@ namespace CommonTools.RegistryKey
 
             // The services key lies under the System root, not the Software root.
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.System);
-            var controlSetServicesKey = node + @"\" + CurrentControlSetServicesKey + @"\" + BrandName + brandAppName;
-
-            return controlSetServicesKey;
+            return node + @"\" + CurrentControlSetServicesKey + @"\" + BrandName + brandAppName;
         }
 
         // Software\
@@ -203,9 +191,7 @@ namespace CommonTools.RegistryKey
                 throw new InvalidOperationException("BrandName");
 
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.Software);
-            var windowsPoliciesKey = node + @"\" + CurrentVersionPoliciesKey + @"\" + additionalPath;
-
-            return windowsPoliciesKey;
+            return node + @"\" + CurrentVersionPoliciesKey + @"\" + additionalPath;
         }
 
         // Software\
@@ -221,9 +207,7 @@ namespace CommonTools.RegistryKey
         public static String GetWinLogonKey(RegistryKeyLocation registryKeyLocation = RegistryKeyLocation.Default)
         {
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.Software);
-            var controlSetServicesKey = node + @"\" + CurrentVersionWinLogonKey;
-
-            return controlSetServicesKey;
+            return node + @"\" + CurrentVersionWinLogonKey;
         }
 
         // Software\
@@ -242,9 +226,7 @@ namespace CommonTools.RegistryKey
                 throw new InvalidOperationException("BrandName");
 
             var node = registryKeyLocation.ToNode(RegistryKeyLocationMode.Software);
-            var windowsPoliciesKey = node + @"\" + additionalPath;
-
-            return windowsPoliciesKey;
+            return node + @"\" + additionalPath;
         }
     }
 }

@@ -58,13 +58,13 @@ namespace DorsaRel.Utils
                     
             if (installFiles.Length != 1)
             {
-                UpdaterCommon.Logger.WriteToLog("File not found ndp48-x86-x64-allos-enu.exe");
+                Logger.WriteToLog("File not found ndp48-x86-x64-allos-enu.exe");
                 throw new Exception("File not found ndp48-x86-x64-allos-enu.exe");
             }
 
-            var netFrameworkInstallKey = installFiles[0];
-            UpdaterCommon.Logger.WriteToLog("Run the installer..NetFramework. ");
-            var exitCode = processService.LaunchProgram(netFrameworkInstallKey, installKeys, true, MaxNetFrameworkWaitingInstallationMs);
+            var installerPath = installFiles[0];
+            Logger.WriteToLog("Run the installer..NetFramework. ");
+            var exitCode = processService.LaunchProgram(installerPath, installKeys, true, MaxNetFrameworkWaitingInstallationMs);
 
             //  https://docs.microsoft.com/en-us/windows/win32/msi/error-codes?redirectedfrom=MSDN
             //             
@@ -75,17 +75,17 @@ namespace DorsaRel.Utils
 
             if (!isInstallationSuccess)
             {
-                throw new Exception(".NET Framework installer did not work.EXIT Code =. " + exitCode + ". " + netFrameworkInstallKey);
+                throw new Exception(".NET Framework installer did not work.EXIT Code =. " + exitCode + ". " + installerPath);
             }
 
-            UpdaterCommon.Logger.WriteToLog(".NetFramework installer successfully worked.");
+            Logger.WriteToLog(".NetFramework installer successfully worked.");
 
             // The launched process may exit before its child setup processes do. This waits, for
             // up to another hour, until no process name contains "ndp48".
             WaitUntilProcessEnded(NetFrameworkProcessNameToWait,
-                TimeSpan.FromMilliseconds(MaxNetFrameworkWaitingInstallationMs).TotalMilliseconds);
+                MaxNetFrameworkWaitingInstallationMs);
 
-            UpdaterCommon.Logger.WriteToLog(".NET Framework installer - waited for exit.");
+            Logger.WriteToLog(".NET Framework installer - waited for exit.");
 
             // Returns true only when a restart is required. Failures throw instead of returning
             // false.
@@ -112,13 +112,13 @@ namespace DorsaRel.Utils
                     
             if (installFiles.Length != 1)
             {
-                UpdaterCommon.Logger.WriteToLog("File not found dotnet-hosting-*");
+                Logger.WriteToLog("File not found dotnet-hosting-*");
                 throw new Exception("File not found dotnet-hosting-*");
             }
 
-            var aspNetCoreInstallKey = installFiles[0];
-            UpdaterCommon.Logger.WriteToLog("Run the installer.Aspnetcoreruntime. ");
-            var exitCode = processService.LaunchProgram(aspNetCoreInstallKey, installKeys, true, MaxNetFrameworkWaitingInstallationMs);
+            var installerPath = installFiles[0];
+            Logger.WriteToLog("Run the installer.Aspnetcoreruntime. ");
+            var exitCode = processService.LaunchProgram(installerPath, installKeys, true, MaxNetFrameworkWaitingInstallationMs);
 
             //  https://docs.microsoft.com/en-us/windows/win32/msi/error-codes?redirectedfrom=MSDN
             //             
@@ -129,10 +129,10 @@ namespace DorsaRel.Utils
 
             if (!isInstallationSuccess)
             {
-                throw new Exception("AspnetcoreRuntime Installer did not work.EXIT Code =. " + exitCode + ". " + aspNetCoreInstallKey);
+                throw new Exception("AspnetcoreRuntime Installer did not work.EXIT Code =. " + exitCode + ". " + installerPath);
             }
 
-            UpdaterCommon.Logger.WriteToLog("ASPnetcoreRuntime installer successfully worked.");
+            Logger.WriteToLog("ASPnetcoreRuntime installer successfully worked.");
 
             return exitCode == NetInstallationCompletedRestartRequired ||
                    exitCode == NetInstallationCompletedRestartRequiredV2;
@@ -154,13 +154,13 @@ namespace DorsaRel.Utils
                     
             if (installFiles.Length != 1)
             {
-                UpdaterCommon.Logger.WriteToLog("File not found windowsdesktop-runtime-*");
+                Logger.WriteToLog("File not found windowsdesktop-runtime-*");
                 throw new Exception("File not found windowsdesktop-runtime-*");
             }
 
-            var net6DesktopKey = installFiles[0];
-            UpdaterCommon.Logger.WriteToLog("Run Net6 Desktop runtime installer. "+ net6DesktopKey + " ");
-            var exitCode = processService.LaunchProgram(net6DesktopKey, installKeys, true, MaxNetFrameworkWaitingInstallationMs);
+            var installerPath = installFiles[0];
+            Logger.WriteToLog("Run Net6 Desktop runtime installer. "+ installerPath + " ");
+            var exitCode = processService.LaunchProgram(installerPath, installKeys, true, MaxNetFrameworkWaitingInstallationMs);
 
             //  https://docs.microsoft.com/en-us/windows/win32/msi/error-codes?redirectedfrom=MSDN
             //             
@@ -171,10 +171,10 @@ namespace DorsaRel.Utils
 
             if (!isInstallationSuccess)
             {
-                throw new Exception("Net6 Desktop runtime Installer did not work.EXIT Code =. " + exitCode + ". " + net6DesktopKey);
+                throw new Exception("Net6 Desktop runtime Installer did not work.EXIT Code =. " + exitCode + ". " + installerPath);
             }
 
-            UpdaterCommon.Logger.WriteToLog("Net6 Desktop runtime installer successfully worked.");
+            Logger.WriteToLog("Net6 Desktop runtime installer successfully worked.");
 
             return exitCode == NetInstallationCompletedRestartRequired ||
                    exitCode == NetInstallationCompletedRestartRequiredV2;
@@ -194,7 +194,7 @@ namespace DorsaRel.Utils
             }
             catch (Exception ex)
             {
-                UpdaterCommon.Logger.WriteToLog("Error in defining the installed NET version " + ex);
+                Logger.WriteToLog("Error in defining the installed NET version " + ex);
                 return false;
             }
 
@@ -222,7 +222,7 @@ namespace DorsaRel.Utils
                 }
                 catch (Exception ex)
                 {
-                    UpdaterCommon.Logger.WriteToLog("Error searching for processes " + ex);
+                    Logger.WriteToLog("Error searching for processes " + ex);
                     break;
                 }
 
