@@ -23,14 +23,14 @@ internal sealed class VideoChannelForm : Form
     /// <summary>
     /// The press point, in image client coordinates.
     /// </summary>
-    private int _mdX, _mdY;
+    private int _mouseDownX, _mouseDownY;
 
     private bool _windowLocked;
     private bool _mouseButtonPressed;
 
     private FrameImageVideoDisplayController _displayController;
 
-    private readonly FrameImageVideoDisplayControllerConfiguration _displayControllerConfguration;
+    private readonly FrameImageVideoDisplayControllerConfiguration _displayControllerConfiguration;
 
     private readonly KernelUIConfiguration _kernelUIConfiguration;
 
@@ -45,7 +45,7 @@ internal sealed class VideoChannelForm : Form
         InitializeComponent();
 
         _kernelUIConfiguration = new KernelUIConfiguration();
-        _displayControllerConfguration = new FrameImageVideoDisplayControllerConfiguration();
+        _displayControllerConfiguration = new FrameImageVideoDisplayControllerConfiguration();
 
         // The image starts at the client size and is anchored on all sides, so it resizes with the
         // window.
@@ -108,10 +108,10 @@ internal sealed class VideoChannelForm : Form
                 SetBounds(x, y, width, height, BoundsSpecified.All);
             }
 
-            _displayControllerConfguration.Load(channelReader);
+            _displayControllerConfiguration.Load(channelReader);
             // This needs _displayController, which is created in the Load event, so it must be
             // called after the form has loaded.
-            _displayControllerConfguration.ApplyTo(_displayController);
+            _displayControllerConfiguration.ApplyTo(_displayController);
         }
     }
 
@@ -130,8 +130,8 @@ internal sealed class VideoChannelForm : Form
 
         // The current controller state is fetched first, so the saved options reflect what is on
         // screen.
-        _displayControllerConfguration.FetchFrom(_displayController);
-        _displayControllerConfguration.Save(channelWriter);
+        _displayControllerConfiguration.FetchFrom(_displayController);
+        _displayControllerConfiguration.Save(channelWriter);
 
         writer.EndChildObject(channelWriter);
     }
@@ -159,8 +159,8 @@ internal sealed class VideoChannelForm : Form
             if (args.Button == MouseButtons.Left)
             {
                 // Запоминаем координаты точки нажатия.
-                _mdX = args.X;
-                _mdY = args.Y;
+                _mouseDownX = args.X;
+                _mouseDownY = args.Y;
                 _mouseButtonPressed = true;
             }
         }
@@ -189,8 +189,8 @@ internal sealed class VideoChannelForm : Form
                     // The window shifts by the cursor's offset from the press point. Pressed at
                     // (10, 10) and moved to (15, 12), it moves 5 right and 2 down, and the press
                     // point stays under the cursor.
-                    Left += args.X - _mdX;
-                    Top += args.Y - _mdY;
+                    Left += args.X - _mouseDownX;
+                    Top += args.Y - _mouseDownY;
                 }
             }
         }
