@@ -124,7 +124,7 @@ namespace Recar2.Algorithms
         int MaximumDetectedFrames,
         int MinimumLostFrames,
         int MaxLostFrames,
-        double MinimumThresholdСonfidence)
+        double MinimumThresholdConfidence)
     {
         public static VehicleDetectionAlgorithmParameters Defaults { get; } = new(1, 2, 5, 2, 5, 0.85);
     }

@@ -11,7 +11,7 @@ namespace Recar2.Controls
         private Recar2.UI.NumericUpDown _txtMaxAllowedUnrecognizedChars;
         private Recar2.UI.NumericUpDown _txtMinFrames;
         private System.Windows.Forms.TrackBar _trkProbabilityThreshold;
-        private System.Windows.Forms.Label _txtMinDecisionThreashold;
+        private System.Windows.Forms.Label _txtMinDecisionThreshold;
         private System.Windows.Forms.ComboBox _cmbZoneSearchMethod;
         private System.Windows.Forms.GroupBox _grpMakeDecision;
         private System.Windows.Forms.GroupBox groupBlockDecision;
@@ -70,7 +70,7 @@ namespace Recar2.Controls
             this._txtMinFrames = new Recar2.UI.NumericUpDown();
             this._trkProbabilityThreshold = new System.Windows.Forms.TrackBar();
             this._cmbZoneSearchMethod = new System.Windows.Forms.ComboBox();
-            this._txtMinDecisionThreashold = new System.Windows.Forms.Label();
+            this._txtMinDecisionThreshold = new System.Windows.Forms.Label();
             this._grpMakeDecision = new System.Windows.Forms.GroupBox();
             this._txtMotionTimeout = new Recar2.UI.NumericUpDown();
             this._txtMinUnrecogDecisionFrames = new Recar2.UI.NumericUpDown();
@@ -517,14 +517,14 @@ namespace Recar2.Controls
             this._cmbZoneSearchMethod.TabIndex = 19;
             this._cmbZoneSearchMethod.SelectedIndexChanged += new System.EventHandler(this.SettingsChanged);
             // 
-            // _txtMinDecisionThreashold
+            // _txtMinDecisionThreshold
             // 
-            this._txtMinDecisionThreashold.AutoSize = true;
-            this._txtMinDecisionThreashold.Location = new System.Drawing.Point(245, 18);
-            this._txtMinDecisionThreashold.Name = "_txtMinDecisionThreashold";
-            this._txtMinDecisionThreashold.Size = new System.Drawing.Size(49, 15);
-            this._txtMinDecisionThreashold.TabIndex = 4;
-            this._txtMinDecisionThreashold.Text = "[VALUE]";
+            this._txtMinDecisionThreshold.AutoSize = true;
+            this._txtMinDecisionThreshold.Location = new System.Drawing.Point(245, 18);
+            this._txtMinDecisionThreshold.Name = "_txtMinDecisionThreshold";
+            this._txtMinDecisionThreshold.Size = new System.Drawing.Size(49, 15);
+            this._txtMinDecisionThreshold.TabIndex = 4;
+            this._txtMinDecisionThreshold.Text = "[VALUE]";
             // 
             // _grpMakeDecision
             // 
@@ -900,7 +900,7 @@ namespace Recar2.Controls
             this._grpAdvanced.Controls.Add(this._txtMaxProbabilityDifference);
             this._grpAdvanced.Controls.Add(this._trkProbabilityThreshold);
             this._grpAdvanced.Controls.Add(label10);
-            this._grpAdvanced.Controls.Add(this._txtMinDecisionThreashold);
+            this._grpAdvanced.Controls.Add(this._txtMinDecisionThreshold);
             this._grpAdvanced.Controls.Add(label5);
             this._grpAdvanced.Location = new System.Drawing.Point(0, 487);
             this._grpAdvanced.Name = "_grpAdvanced";

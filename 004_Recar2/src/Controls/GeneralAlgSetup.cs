@@ -179,7 +179,7 @@ namespace Recar2.Controls
 
             // If the track position then changes, OnScroll rewrites this label from the truncated
             // position. For example, 0.7005 shows as "0.70".
-            _txtMinDecisionThreashold.Text = p.DecisionAlg.MinDecisionThreshold.ToString("0.00");
+            _txtMinDecisionThreshold.Text = p.DecisionAlg.MinDecisionThreshold.ToString("0.00");
             // Maps the 0..1 threshold onto the track range and truncates it. With the designer
             // range 0..1000, 0.7 gives 700 and 0.7005 also gives 700. A threshold outside 0..1
             // gives a position outside the range, and the TrackBar setter then throws.
@@ -373,7 +373,7 @@ namespace Recar2.Controls
             // 1 here.
             double value = (double)(_trkProbabilityThreshold.Value - _trkProbabilityThreshold.Minimum) / 
                 (_trkProbabilityThreshold.Maximum - _trkProbabilityThreshold.Minimum);
-            _txtMinDecisionThreashold.Text = value.ToString("0.00");
+            _txtMinDecisionThreshold.Text = value.ToString("0.00");
             Modify();
         }
 

@@ -136,8 +136,8 @@ namespace Recar2.Controls
             this._trkCoefMaxThreshold.TabIndex = 2;
             this._trkCoefMaxThreshold.TickFrequency = 50;
             this._trkCoefMaxThreshold.Value = 50;
-            this._trkCoefMaxThreshold.Scroll += new System.EventHandler(this._trkCoefThreahold_ValueChanged);
-            this._trkCoefMaxThreshold.ValueChanged += new System.EventHandler(this._trkCoefThreahold_ValueChanged);
+            this._trkCoefMaxThreshold.Scroll += new System.EventHandler(this._trkCoefThreshold_ValueChanged);
+            this._trkCoefMaxThreshold.ValueChanged += new System.EventHandler(this._trkCoefThreshold_ValueChanged);
             // 
             // label9
             // 
@@ -174,8 +174,8 @@ namespace Recar2.Controls
             this._trkCoefMinThreshold.TabIndex = 0;
             this._trkCoefMinThreshold.TickFrequency = 50;
             this._trkCoefMinThreshold.Value = 50;
-            this._trkCoefMinThreshold.Scroll += new System.EventHandler(this._trkCoefThreahold_ValueChanged);
-            this._trkCoefMinThreshold.ValueChanged += new System.EventHandler(this._trkCoefThreahold_ValueChanged);
+            this._trkCoefMinThreshold.Scroll += new System.EventHandler(this._trkCoefThreshold_ValueChanged);
+            this._trkCoefMinThreshold.ValueChanged += new System.EventHandler(this._trkCoefThreshold_ValueChanged);
             // 
             // _txtCoefMinThreshold
             // 

@@ -238,7 +238,7 @@ namespace Recar2.Controls
         /// Wired to both Scroll and ValueChanged of both trackbars, so one drag can run this twice;
         /// the work is idempotent, so the second run only repeats the same assignments.
         /// </summary>
-        private void _trkCoefThreahold_ValueChanged(object sender, EventArgs args)
+        private void _trkCoefThreshold_ValueChanged(object sender, EventArgs args)
         {
             if (_updating)
                 return;
@@ -252,7 +252,7 @@ namespace Recar2.Controls
             // Trackbar-driven edits go straight into the realtime configuration so the live graph
             // shows the new thresholds at once; the process unit's own parameters change only in
             // InternalApply.
-            _realtimeConfiguration.MotionDetectionPhaseConfiguration.Parameters = GetSnaphost();
+            _realtimeConfiguration.MotionDetectionPhaseConfiguration.Parameters = GetSnapshot();
             Modify();
         }
 
@@ -263,11 +263,11 @@ namespace Recar2.Controls
             _updating = true;
             UpdateCoefThresholdTrack();
             _updating = false;
-            _realtimeConfiguration.MotionDetectionPhaseConfiguration.Parameters = GetSnaphost();
+            _realtimeConfiguration.MotionDetectionPhaseConfiguration.Parameters = GetSnapshot();
             Modify();
         }
 
-        private MotionDetectionAlgParameters GetSnaphost()
+        private MotionDetectionAlgParameters GetSnapshot()
         {
             // Every parameter except the two thresholds comes from the process unit configuration,
             // not the realtime one, so values changed only in the realtime copy are replaced by

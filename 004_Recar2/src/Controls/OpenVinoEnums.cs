@@ -27,7 +27,7 @@ namespace Recar2.Controls
         GNA_DEVICE_MODE,
         GNA_FIRMWARE_MODEL_IMAGE,
         GNA_PRECISION,
-        NA_LIB_N_THREADS,
+        GNA_LIB_N_THREADS,
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ namespace Recar2.Controls
             _subControls = new List<VideoChannelControl>();
 
             int offset = 0;
-            int ctrlWidht = _pnlCameras.ClientSize.Width;
+            int ctrlWidth = _pnlCameras.ClientSize.Width;
 
             _pnlCameras.SuspendLayout();
 
@@ -47,7 +47,7 @@ namespace Recar2.Controls
                 VideoChannelControl control = new VideoChannelControl(sensor, configuration);
                 control.Anchor |= AnchorStyles.Right;
                 control.Location = new System.Drawing.Point(0, offset);
-                control.Width = ctrlWidht;
+                control.Width = ctrlWidth;
 
                 control.Modified += this.CameraControl_Modified;
 

@@ -212,7 +212,7 @@ namespace Recar2.Controls
         {
             // Overrides may add items, but the properties set here are read by UpdateItemStates
             // and OnOpened, so each of them has to be assigned.
-            var menu = new ToolStripMenuItem("%DisplayOverlays%", null, new ToolStripItem[]
+            return new ToolStripMenuItem("%DisplayOverlays%", null, new ToolStripItem[]
             {
                 ShowChannelNameItem = new ToolStripMenuItem(
                     "%VideoChannelName%", null, OnToggleShowVideoChannelName),
@@ -239,8 +239,6 @@ namespace Recar2.Controls
                             "%AlwaysShow%", null, OnShowWidgetsAlways),
                     }),
             });
-
-            return menu;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Recar2.Onvif
 	/// </summary>
 	internal class DeviceTileWidget : Widget
 	{
-		private readonly ImageDataDisplayWidget _snaphot;
+		private readonly ImageDataDisplayWidget _snapshot;
 		private readonly NoPreviewAvailableWidget _noPreview;
 		private readonly CameraHostNameWidget _hostName;
 		private readonly CameraMessageWidget _message;
@@ -31,7 +31,7 @@ namespace Recar2.Onvif
 			Width = 200;
 			Height = 150;
 
-			_snaphot = new ImageDataDisplayWidget
+			_snapshot = new ImageDataDisplayWidget
 			{
 				Layout = new WidgetLayout { Dock = System.Windows.Forms.DockStyle.Fill, Margin = new Padding(1) },
 				Parent = this,
@@ -42,9 +42,9 @@ namespace Recar2.Onvif
 			};
 			// The crop depends on the widget size, so it is recomputed whenever the tile is
 			// resized.
-			_snaphot.SizeChanged += (s, e) =>
+			_snapshot.SizeChanged += (s, e) =>
 			{
-				_snaphot.ImageRenderBounds = PickRenderBounds(_snaphot.Size, new Mallenom.Primitives.Size(_snaphot.ImageSize.Width, _snaphot.ImageSize.Height));
+				_snapshot.ImageRenderBounds = PickRenderBounds(_snapshot.Size, new Mallenom.Primitives.Size(_snapshot.ImageSize.Width, _snapshot.ImageSize.Height));
 			};
 
 			_noPreview = new NoPreviewAvailableWidget
@@ -172,9 +172,9 @@ namespace Recar2.Onvif
 					var data = DeviceNode.Snapshot.Value;
 					if(data != null)
 					{
-						_snaphot.ImageRenderBounds = PickRenderBounds(_snaphot.Size, data.Size);
-						_snaphot.UpdateImage(DeviceNode.Snapshot);
-						_snaphot.IsVisible = true;
+						_snapshot.ImageRenderBounds = PickRenderBounds(_snapshot.Size, data.Size);
+						_snapshot.UpdateImage(DeviceNode.Snapshot);
+						_snapshot.IsVisible = true;
 
 						_noPreview.IsVisible = false;
 					}
@@ -183,9 +183,9 @@ namespace Recar2.Onvif
 						// A null snapshot switches back to the placeholder and drops the previous
 						// image and crop.
 						_noPreview.IsVisible = true;
-						_snaphot.IsVisible = false;
-						_snaphot.Clear();
-						_snaphot.ImageRenderBounds = null;
+						_snapshot.IsVisible = false;
+						_snapshot.Clear();
+						_snapshot.ImageRenderBounds = null;
 					}
 				}
 			}));

@@ -49,7 +49,7 @@ namespace Recar2.Onvif
 			_svw.VerticalScrollbar.SmallChange = 20;
 			_svw.VerticalScrollbar.LargeChange = 20;
 			_svw.VerticalScrollbar.Style = MSVSScrollBarStyle.Light;
-			WidgetHostControl whc = new WidgetHostControl
+			new WidgetHostControl
 			{
 				Dock = DockStyle.Fill,
 				Parent = this,

@@ -32,7 +32,7 @@ namespace Recar2.Algorithms.Settings
         public RangeSetting<int> MaximumDetectedFrames { get; } = new(D.MaximumDetectedFrames, 1, 100);
         public RangeSetting<int> MinimumLostFrames { get; } = new(D.MinimumLostFrames, 1, 100);
         public RangeSetting<int> MaxLostFrames { get; } = new(D.MaxLostFrames, 1, 100);
-        public RangeSetting<double> MinimumThresholdСonfidence { get; } = new(D.MinimumThresholdСonfidence, 0.1, 1);
+        public RangeSetting<double> MinimumThresholdConfidence { get; } = new(D.MinimumThresholdConfidence, 0.1, 1);
 
         public void Fetch(VehicleDetectionAlgorithmParameters parameters)
         {
@@ -42,7 +42,7 @@ namespace Recar2.Algorithms.Settings
             MaximumDetectedFrames.Value = parameters.MaximumDetectedFrames;
             MinimumLostFrames.Value = parameters.MinimumLostFrames;
             MaxLostFrames.Value = parameters.MaxLostFrames;
-            MinimumThresholdСonfidence.Value = parameters.MinimumThresholdСonfidence;
+            MinimumThresholdConfidence.Value = parameters.MinimumThresholdConfidence;
         }
 
         public VehicleDetectionAlgorithmParameters GetSnapshot() => _parameters with
@@ -52,7 +52,7 @@ namespace Recar2.Algorithms.Settings
             MaximumDetectedFrames = MaximumDetectedFrames.Value,
             MinimumLostFrames = MinimumLostFrames.Value,
             MaxLostFrames = MaxLostFrames.Value,
-            MinimumThresholdСonfidence = MinimumThresholdСonfidence.Value
+            MinimumThresholdConfidence = MinimumThresholdConfidence.Value
         };
     }
 

@@ -117,11 +117,11 @@ namespace Recar2.Controllers.Widgets
 
             var normStage = (int)stage;
 
-            // Stage values up to 2 draw no bar; each value above 2 adds one segment of a quarter
-            // of the width, so a value of 6 fills all four.
-            if (normStage > 2)
+            // Stages up to Motion draw no bar; each stage above it adds one segment of a quarter
+            // of the width, so Decision fills all four.
+            if (normStage > (int)ProcessUnitStage.Motion)
             {
-                var count = normStage - 2;
+                var count = normStage - (int)ProcessUnitStage.Motion;
                 var segW = textRectangle.Width / 4;
 
                 for (var i = 0; i < count; i++)
@@ -158,9 +158,9 @@ namespace Recar2.Controllers.Widgets
 
             var normStage = (int)stage;
 
-            if (normStage > 2)
+            if (normStage > (int)ProcessUnitStage.Motion)
             {
-                var count = normStage - 2;
+                var count = normStage - (int)ProcessUnitStage.Motion;
                 var segW = textRectangle.Width / 4;
 
                 for (var i = 0; i < count; i++)
@@ -179,10 +179,9 @@ namespace Recar2.Controllers.Widgets
 
                 var stageString = stage.ToLocalizedString();
                 
-                var textRectangle1 = textRectangle;
-                textRectangle1.Y += rectH;
-                textRectangle1.Height -= rectH;
-                font.DrawString(stageString, textRectangle1, Color.White, TextFormatFlags.VerticalCenter);
+                textRectangle.Y += rectH;
+                textRectangle.Height -= rectH;
+                font.DrawString(stageString, textRectangle, Color.White, TextFormatFlags.VerticalCenter);
             }
         }
 

@@ -62,7 +62,7 @@ namespace Recar2.Controllers.Widgets
         protected override void AttachToVideoChannel(IVideoChannel videoChannel)
         {
             // Any property change clears the cached width, because the name may have changed.
-            videoChannel.PropertiesChanged += OnVideoChannelChannelNameChanged;
+            videoChannel.PropertiesChanged += OnVideoChannelPropertiesChanged;
 
             // A new channel may have a different name, so the old width is dropped.
             _cachedTextWidth = -1;
@@ -72,12 +72,12 @@ namespace Recar2.Controllers.Widgets
 
         protected override void DetachFromVideoChannel(IVideoChannel videoChannel)
         {
-            videoChannel.PropertiesChanged -= OnVideoChannelChannelNameChanged;
+            videoChannel.PropertiesChanged -= OnVideoChannelPropertiesChanged;
 
             base.DetachFromVideoChannel(videoChannel);
         }
 
-        private void OnVideoChannelChannelNameChanged(object sender, EventArgs e)
+        private void OnVideoChannelPropertiesChanged(object sender, EventArgs e)
         {
             _cachedTextWidth = -1;
 

@@ -19,7 +19,7 @@ namespace Recar2.Controllers.Widgets
         /// </summary>
         public VideoDisabledMessageWidget()
         {
-            _resources = new WidgetResources(this, _openGlResoures = new OpenGlResources());
+            _resources = new WidgetResources(this, _openGlResources = new OpenGlResources());
         }
 
         public string Text
@@ -75,7 +75,7 @@ namespace Recar2.Controllers.Widgets
             if (!string.IsNullOrWhiteSpace(Text))
             {
                 // The font is used without an allocation check, unlike the other widgets here.
-                _openGlResoures.Font.DrawString(Text, textRectangle, Color.White,
+                _openGlResources.Font.DrawString(Text, textRectangle, Color.White,
                     TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
         }
@@ -86,7 +86,7 @@ namespace Recar2.Controllers.Widgets
 
         private readonly WidgetResources _resources;
 
-        private readonly OpenGlResources _openGlResoures;
+        private readonly OpenGlResources _openGlResources;
 
         private sealed class OpenGlResources : OpenGLWidgetResourcesBase
         {

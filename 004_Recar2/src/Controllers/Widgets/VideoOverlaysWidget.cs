@@ -174,7 +174,7 @@ namespace Recar2.Controllers.Widgets
             return new Size(Width / 2, (int)(Width / 9.5));
         }
 
-        private Point GetDecisonInfoLocation()
+        private Point GetDecisionInfoLocation()
         {
             if (!PlateImage.IsVisible)
             {
@@ -188,7 +188,7 @@ namespace Recar2.Controllers.Widgets
             }
         }
 
-        private Size GetDecisonInfoSize()
+        private Size GetDecisionInfoSize()
         {
             return new Size(Width, Height);
         }
@@ -207,14 +207,14 @@ namespace Recar2.Controllers.Widgets
             // Plate size and decision info are recomputed here because their bounds depend on this
             // widget's width.
             PlateImage.Size = GetPlateImageSize();
-            DecisionInfo.Location = GetDecisonInfoLocation();
-            DecisionInfo.Size = GetDecisonInfoSize();
+            DecisionInfo.Location = GetDecisionInfoLocation();
+            DecisionInfo.Size = GetDecisionInfoSize();
             base.OnSizeChanged(e);
         }
 
         private void OnIsVisiblePlateImageChanged(object sender, EventArgs args)
         {
-            DecisionInfo.Location = GetDecisonInfoLocation();
+            DecisionInfo.Location = GetDecisionInfoLocation();
         }
     }
 }

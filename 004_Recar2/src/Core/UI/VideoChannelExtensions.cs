@@ -37,8 +37,8 @@ namespace Recar2.Core.UI
             // Unlike the log window, video windows are not looked up first, so each call opens and
             // tracks a new window for the channel.
             var form = new MultiVideoForm(((VideoChannel)videoChannel).Kernel, configuration, videoChannel.Id);
-            var context = new FormTracker(_videoForms, (VideoChannel)videoChannel, form);
-            _videoForms.Add(context);
+            var tracker = new FormTracker(_videoForms, (VideoChannel)videoChannel, form);
+            _videoForms.Add(tracker);
             form.Show();
 
             return form;
@@ -128,7 +128,7 @@ namespace Recar2.Core.UI
 
             // The preview offers the transformed stream and, second, a still image from the
             // kernel's allocator that starts out with no matrix.
-            var context = new ConvenientAlgorithmSetupContext(channel.ChannelName)
+            return new ConvenientAlgorithmSetupContext(channel.ChannelName)
             {
                 Configuration = channel.ProcessUnit?.Configuration.CompositeConfiguration.ConvenientAlgorithmConfiguration,
                 RecogConfiguration = channel.ProcessUnit?.Configuration.CompositeConfiguration.PlateRecognitionPhaseConfiguration,
@@ -143,8 +143,6 @@ namespace Recar2.Core.UI
                     new ImageMatrixAsPreviewImageSourceFactory(channel.Kernel.ImageDataAllocator, imageMatrix: null)
                 }
             };
-
-            return context;
         }
 
         public static SetupResult CreateAreaSpeedMeasure(this IVideoChannel videoChannel, IWin32Window owner = null)
@@ -286,12 +284,10 @@ namespace Recar2.Core.UI
             if (videoChannel.Intended == ChannelIntend.Capture
                 || videoChannel.Intended == ChannelIntend.EvidenceClassifier)
             {
-                bool is64Bit = Environment.Is64BitProcess;
-
                 yield return new MotionDetectionSetup(videoChannel.ProcessUnitConfiguration, videoChannel, videoChannel.Kernel.AdvancedMode, videoChannel.ProcessUnit.PhasesFactory);
 
                 // The vehicle detection setup is offered only in a 64-bit process.
-                if (is64Bit)
+                if (Environment.Is64BitProcess)
                 {
                     yield return new VehicleDetectionSetupControl(videoChannel.ProcessUnitConfiguration);
                 }

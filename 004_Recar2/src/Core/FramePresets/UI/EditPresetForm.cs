@@ -50,8 +50,7 @@ namespace Recar2.Core.FramePresets.UI {
                 // These limits replace the designer range of 10..10000 with step 1, so the
                 // exposure range is 0..2000 with a step of 100.
                 double etMaximum = 2000;
-                double etMinimum = 0f;
-                double etValue = presetParameters.ExposureTime;
+                double etMinimum = 0;
                 _tbExposureTime.Minimum = Convert.ToDecimal(etMinimum);
                 _tbExposureTime.Maximum = Convert.ToDecimal(etMaximum);
                 _tbExposureTime.Step = 100;
@@ -61,7 +60,6 @@ namespace Recar2.Core.FramePresets.UI {
                 // 0..100 in steps of 0.1.
                 float gainMaximum = 100f;
                 float gainMinimum = 0f;
-                float gainValue = presetParameters.Gain;
                 _tbGain.Minimum = Convert.ToDecimal(gainMinimum);
                 _tbGain.Maximum = Convert.ToDecimal(gainMaximum);
                 _tbGain.Step = 0.1M;

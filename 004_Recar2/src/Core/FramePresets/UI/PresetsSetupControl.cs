@@ -62,7 +62,7 @@ namespace Recar2.Core.FramePresets.UI
                         Preset.Parameters.MotionDetectionDelayFrames));
                 }
 
-                result.Append((" ") + GetLocalizedString("ExposureTime") + ' ' +
+                result.Append(" " + GetLocalizedString("ExposureTime") + ' ' +
                               Preset.Parameters.ExposureTime.ToString(Locale.Current.Culture) + ' ' +
                               GetLocalizedString("Mks") + '.');
                 result.Append($" {GetLocalizedString("Gain")} {Preset.Parameters.Gain.ToString(Locale.Current.Culture)}.");
@@ -152,7 +152,7 @@ namespace Recar2.Core.FramePresets.UI
             // The casts follow the designer ranges. Interval is 1 to 1000 seconds, frames is 1 to
             // 1000 and fits a ushort, and the active preset count is 1 to 10. Each limit is 0 to
             // 255 and fits a byte.
-            var autoAdjustmentInterval = TimeSpan.FromSeconds((double)_numAutoAdjasmentInterval.Value);
+            var autoAdjustmentInterval = TimeSpan.FromSeconds((double)_numAutoAdjustmentInterval.Value);
             var numberOfCheckFrames = (ushort)_numNumberOfFrames.Value;
             var numberOfPresets = (byte)_numNumberOfPresets.Value;
             var lowerLimitBrightness = (byte)_numLowerLimit.Value;
@@ -183,7 +183,7 @@ namespace Recar2.Core.FramePresets.UI
             // they keep the values set in InitializeComponent until the user changes them.
             if (parameters.IsAutoAdjustment)
             {
-                _numAutoAdjasmentInterval.Value = (decimal)parameters.AutoAdjustmentInterval.TotalSeconds;
+                _numAutoAdjustmentInterval.Value = (decimal)parameters.AutoAdjustmentInterval.TotalSeconds;
                 _numNumberOfFrames.Value = parameters.NumberOfCheckFrames;
                 _numNumberOfPresets.Value = parameters.NumberOfActivePresets;
                 _numUpperLimit.Value = parameters.UpperLimitBrightness;
@@ -195,9 +195,9 @@ namespace Recar2.Core.FramePresets.UI
 
         private void SetEnableStatusControls(bool status)
         {
-            _lblAutoAdjastmentIntervalText.Enabled = status;
-            _numAutoAdjasmentInterval.Enabled = status;
-            _lblAutoAdjasmentIntervalUnits.Enabled = status;
+            _lblAutoAdjustmentIntervalText.Enabled = status;
+            _numAutoAdjustmentInterval.Enabled = status;
+            _lblAutoAdjustmentIntervalUnits.Enabled = status;
             _lblNumberOfFramesText.Enabled = status;
             _numNumberOfFrames.Enabled = status;
             _lblNumberOfPresetsUnits.Enabled = status;
@@ -334,12 +334,12 @@ namespace Recar2.Core.FramePresets.UI
             EditSelectedPreset();
         }
 
-        private void OnFrameCountWithoutPrestsValueChanged(object sender, EventArgs e)
+        private void OnFrameCountWithoutPresetsValueChanged(object sender, EventArgs e)
         {
             Modify();
         }
 
-        private void OnFrameCountWithoutPrestsValueScroll(object sender, ScrollEventArgs e)
+        private void OnFrameCountWithoutPresetsValueScroll(object sender, ScrollEventArgs e)
         {
             Modify();
         }
@@ -359,7 +359,7 @@ namespace Recar2.Core.FramePresets.UI
             RemoveSelectedPreset();
         }
 
-        private void OnNumAutoAdjasmentIntervalValueChanged(object sender, EventArgs e)
+        private void OnNumAutoAdjustmentIntervalValueChanged(object sender, EventArgs e)
         {
             Modify();
         }
@@ -442,9 +442,9 @@ namespace Recar2.Core.FramePresets.UI
             this._cmdEdit = new System.Windows.Forms.LinkLabel();
             this._cmdRemove = new System.Windows.Forms.LinkLabel();
             this._chkAutoAdjustment = new System.Windows.Forms.CheckBox();
-            this._lblAutoAdjastmentIntervalText = new System.Windows.Forms.Label();
-            this._numAutoAdjasmentInterval = new System.Windows.Forms.NumericUpDown();
-            this._lblAutoAdjasmentIntervalUnits = new System.Windows.Forms.Label();
+            this._lblAutoAdjustmentIntervalText = new System.Windows.Forms.Label();
+            this._numAutoAdjustmentInterval = new System.Windows.Forms.NumericUpDown();
+            this._lblAutoAdjustmentIntervalUnits = new System.Windows.Forms.Label();
             this._lblNumberOfFramesText = new System.Windows.Forms.Label();
             this._lblNumberOfFramesUnits = new System.Windows.Forms.Label();
             this._numNumberOfFrames = new System.Windows.Forms.NumericUpDown();
@@ -454,16 +454,16 @@ namespace Recar2.Core.FramePresets.UI
             this._lblUpperLimitUnits = new System.Windows.Forms.Label();
             this._numUpperLimit = new System.Windows.Forms.NumericUpDown();
             this._lblUpperLimitText = new System.Windows.Forms.Label();
-            this._gbAutoAdjastment = new System.Windows.Forms.GroupBox();
+            this._gbAutoAdjustment = new System.Windows.Forms.GroupBox();
             this._lblNumberOfPresetsText = new System.Windows.Forms.Label();
             this._numNumberOfPresets = new System.Windows.Forms.NumericUpDown();
             this._lblNumberOfPresetsUnits = new System.Windows.Forms.Label();
             this._gbPresets = new System.Windows.Forms.GroupBox();
-            ((System.ComponentModel.ISupportInitialize)(this._numAutoAdjasmentInterval)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this._numAutoAdjustmentInterval)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this._numNumberOfFrames)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this._numLowerLimit)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this._numUpperLimit)).BeginInit();
-            this._gbAutoAdjastment.SuspendLayout();
+            this._gbAutoAdjustment.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this._numNumberOfPresets)).BeginInit();
             this._gbPresets.SuspendLayout();
             this.SuspendLayout();
@@ -530,46 +530,46 @@ namespace Recar2.Core.FramePresets.UI
             this._chkAutoAdjustment.UseVisualStyleBackColor = true;
             this._chkAutoAdjustment.CheckedChanged += new System.EventHandler(this.OnChkAutoAdjustmentCheckedChanged);
             // 
-            // _lblAutoAdjastmentIntervalText
+            // _lblAutoAdjustmentIntervalText
             // 
-            this._lblAutoAdjastmentIntervalText.AutoSize = true;
-            this._lblAutoAdjastmentIntervalText.Location = new System.Drawing.Point(26, 47);
-            this._lblAutoAdjastmentIntervalText.Name = "_lblAutoAdjastmentIntervalText";
-            this._lblAutoAdjastmentIntervalText.Size = new System.Drawing.Size(154, 15);
-            this._lblAutoAdjastmentIntervalText.TabIndex = 13;
-            this._lblAutoAdjastmentIntervalText.Text = "%AutoAdjustmentInterval%";
+            this._lblAutoAdjustmentIntervalText.AutoSize = true;
+            this._lblAutoAdjustmentIntervalText.Location = new System.Drawing.Point(26, 47);
+            this._lblAutoAdjustmentIntervalText.Name = "_lblAutoAdjustmentIntervalText";
+            this._lblAutoAdjustmentIntervalText.Size = new System.Drawing.Size(154, 15);
+            this._lblAutoAdjustmentIntervalText.TabIndex = 13;
+            this._lblAutoAdjustmentIntervalText.Text = "%AutoAdjustmentInterval%";
             // 
-            // _numAutoAdjasmentInterval
+            // _numAutoAdjustmentInterval
             // 
-            this._numAutoAdjasmentInterval.Location = new System.Drawing.Point(236, 45);
-            this._numAutoAdjasmentInterval.Maximum = new decimal(new int[] {
+            this._numAutoAdjustmentInterval.Location = new System.Drawing.Point(236, 45);
+            this._numAutoAdjustmentInterval.Maximum = new decimal(new int[] {
             1000,
             0,
             0,
             0});
-            this._numAutoAdjasmentInterval.Minimum = new decimal(new int[] {
+            this._numAutoAdjustmentInterval.Minimum = new decimal(new int[] {
             1,
             0,
             0,
             0});
-            this._numAutoAdjasmentInterval.Name = "_numAutoAdjasmentInterval";
-            this._numAutoAdjasmentInterval.Size = new System.Drawing.Size(50, 23);
-            this._numAutoAdjasmentInterval.TabIndex = 14;
-            this._numAutoAdjasmentInterval.Value = new decimal(new int[] {
+            this._numAutoAdjustmentInterval.Name = "_numAutoAdjustmentInterval";
+            this._numAutoAdjustmentInterval.Size = new System.Drawing.Size(50, 23);
+            this._numAutoAdjustmentInterval.TabIndex = 14;
+            this._numAutoAdjustmentInterval.Value = new decimal(new int[] {
             1,
             0,
             0,
             0});
-            this._numAutoAdjasmentInterval.ValueChanged += new System.EventHandler(this.OnNumAutoAdjasmentIntervalValueChanged);
+            this._numAutoAdjustmentInterval.ValueChanged += new System.EventHandler(this.OnNumAutoAdjustmentIntervalValueChanged);
             // 
-            // _lblAutoAdjasmentIntervalUnits
+            // _lblAutoAdjustmentIntervalUnits
             // 
-            this._lblAutoAdjasmentIntervalUnits.AutoSize = true;
-            this._lblAutoAdjasmentIntervalUnits.Location = new System.Drawing.Point(293, 47);
-            this._lblAutoAdjasmentIntervalUnits.Name = "_lblAutoAdjasmentIntervalUnits";
-            this._lblAutoAdjasmentIntervalUnits.Size = new System.Drawing.Size(71, 15);
-            this._lblAutoAdjasmentIntervalUnits.TabIndex = 15;
-            this._lblAutoAdjasmentIntervalUnits.Text = "%Seconds%";
+            this._lblAutoAdjustmentIntervalUnits.AutoSize = true;
+            this._lblAutoAdjustmentIntervalUnits.Location = new System.Drawing.Point(293, 47);
+            this._lblAutoAdjustmentIntervalUnits.Name = "_lblAutoAdjustmentIntervalUnits";
+            this._lblAutoAdjustmentIntervalUnits.Size = new System.Drawing.Size(71, 15);
+            this._lblAutoAdjustmentIntervalUnits.TabIndex = 15;
+            this._lblAutoAdjustmentIntervalUnits.Text = "%Seconds%";
             // 
             // _lblNumberOfFramesText
             // 
@@ -679,32 +679,32 @@ namespace Recar2.Core.FramePresets.UI
             this._lblUpperLimitText.TabIndex = 22;
             this._lblUpperLimitText.Text = "%UpperLimit%";
             // 
-            // _gbAutoAdjastment
+            // _gbAutoAdjustment
             // 
-            this._gbAutoAdjastment.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this._gbAutoAdjustment.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this._gbAutoAdjastment.Controls.Add(this._lblNumberOfPresetsText);
-            this._gbAutoAdjastment.Controls.Add(this._numNumberOfPresets);
-            this._gbAutoAdjastment.Controls.Add(this._lblNumberOfPresetsUnits);
-            this._gbAutoAdjastment.Controls.Add(this._chkAutoAdjustment);
-            this._gbAutoAdjastment.Controls.Add(this._lblUpperLimitUnits);
-            this._gbAutoAdjastment.Controls.Add(this._lblAutoAdjastmentIntervalText);
-            this._gbAutoAdjastment.Controls.Add(this._numUpperLimit);
-            this._gbAutoAdjastment.Controls.Add(this._numAutoAdjasmentInterval);
-            this._gbAutoAdjastment.Controls.Add(this._lblUpperLimitText);
-            this._gbAutoAdjastment.Controls.Add(this._lblAutoAdjasmentIntervalUnits);
-            this._gbAutoAdjastment.Controls.Add(this._lblLowerLimitUnits);
-            this._gbAutoAdjastment.Controls.Add(this._lblNumberOfFramesText);
-            this._gbAutoAdjastment.Controls.Add(this._numLowerLimit);
-            this._gbAutoAdjastment.Controls.Add(this._numNumberOfFrames);
-            this._gbAutoAdjastment.Controls.Add(this._lblLowerLimitText);
-            this._gbAutoAdjastment.Controls.Add(this._lblNumberOfFramesUnits);
-            this._gbAutoAdjastment.Location = new System.Drawing.Point(4, 3);
-            this._gbAutoAdjastment.Name = "_gbAutoAdjastment";
-            this._gbAutoAdjastment.Size = new System.Drawing.Size(454, 195);
-            this._gbAutoAdjastment.TabIndex = 25;
-            this._gbAutoAdjastment.TabStop = false;
-            this._gbAutoAdjastment.Text = "%AutoAdjustmentTitle%";
+            this._gbAutoAdjustment.Controls.Add(this._lblNumberOfPresetsText);
+            this._gbAutoAdjustment.Controls.Add(this._numNumberOfPresets);
+            this._gbAutoAdjustment.Controls.Add(this._lblNumberOfPresetsUnits);
+            this._gbAutoAdjustment.Controls.Add(this._chkAutoAdjustment);
+            this._gbAutoAdjustment.Controls.Add(this._lblUpperLimitUnits);
+            this._gbAutoAdjustment.Controls.Add(this._lblAutoAdjustmentIntervalText);
+            this._gbAutoAdjustment.Controls.Add(this._numUpperLimit);
+            this._gbAutoAdjustment.Controls.Add(this._numAutoAdjustmentInterval);
+            this._gbAutoAdjustment.Controls.Add(this._lblUpperLimitText);
+            this._gbAutoAdjustment.Controls.Add(this._lblAutoAdjustmentIntervalUnits);
+            this._gbAutoAdjustment.Controls.Add(this._lblLowerLimitUnits);
+            this._gbAutoAdjustment.Controls.Add(this._lblNumberOfFramesText);
+            this._gbAutoAdjustment.Controls.Add(this._numLowerLimit);
+            this._gbAutoAdjustment.Controls.Add(this._numNumberOfFrames);
+            this._gbAutoAdjustment.Controls.Add(this._lblLowerLimitText);
+            this._gbAutoAdjustment.Controls.Add(this._lblNumberOfFramesUnits);
+            this._gbAutoAdjustment.Location = new System.Drawing.Point(4, 3);
+            this._gbAutoAdjustment.Name = "_gbAutoAdjustment";
+            this._gbAutoAdjustment.Size = new System.Drawing.Size(454, 195);
+            this._gbAutoAdjustment.TabIndex = 25;
+            this._gbAutoAdjustment.TabStop = false;
+            this._gbAutoAdjustment.Text = "%AutoAdjustmentTitle%";
             // 
             // _lblNumberOfPresetsText
             // 
@@ -768,16 +768,16 @@ namespace Recar2.Core.FramePresets.UI
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Controls.Add(this._gbPresets);
-            this.Controls.Add(this._gbAutoAdjastment);
+            this.Controls.Add(this._gbAutoAdjustment);
             this.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
             this.Name = "PresetsSetupControl";
             this.Size = new System.Drawing.Size(461, 415);
-            ((System.ComponentModel.ISupportInitialize)(this._numAutoAdjasmentInterval)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this._numAutoAdjustmentInterval)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this._numNumberOfFrames)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this._numLowerLimit)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this._numUpperLimit)).EndInit();
-            this._gbAutoAdjastment.ResumeLayout(false);
-            this._gbAutoAdjastment.PerformLayout();
+            this._gbAutoAdjustment.ResumeLayout(false);
+            this._gbAutoAdjustment.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this._numNumberOfPresets)).EndInit();
             this._gbPresets.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -793,9 +793,9 @@ namespace Recar2.Core.FramePresets.UI
 
         private System.Windows.Forms.LinkLabel _cmdRemove;
         private System.Windows.Forms.CheckBox _chkAutoAdjustment;
-        private System.Windows.Forms.Label _lblAutoAdjastmentIntervalText;
-        private System.Windows.Forms.NumericUpDown _numAutoAdjasmentInterval;
-        private System.Windows.Forms.Label _lblAutoAdjasmentIntervalUnits;
+        private System.Windows.Forms.Label _lblAutoAdjustmentIntervalText;
+        private System.Windows.Forms.NumericUpDown _numAutoAdjustmentInterval;
+        private System.Windows.Forms.Label _lblAutoAdjustmentIntervalUnits;
         private System.Windows.Forms.Label _lblNumberOfFramesText;
         private System.Windows.Forms.Label _lblNumberOfFramesUnits;
         private System.Windows.Forms.NumericUpDown _numNumberOfFrames;
@@ -805,7 +805,7 @@ namespace Recar2.Core.FramePresets.UI
         private System.Windows.Forms.Label _lblUpperLimitUnits;
         private System.Windows.Forms.NumericUpDown _numUpperLimit;
         private System.Windows.Forms.Label _lblUpperLimitText;
-        private System.Windows.Forms.GroupBox _gbAutoAdjastment;
+        private System.Windows.Forms.GroupBox _gbAutoAdjustment;
         private System.Windows.Forms.GroupBox _gbPresets;
         private System.Windows.Forms.Label _lblNumberOfPresetsText;
         private System.Windows.Forms.NumericUpDown _numNumberOfPresets;

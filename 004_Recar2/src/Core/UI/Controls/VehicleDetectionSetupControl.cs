@@ -78,7 +78,7 @@ namespace Recar2.Core.UI.Controls
             settings.MaximumDetectedFrames.SetupControl(_numMaxDetectFrames);
             settings.MinimumLostFrames.SetupControl(_numMinLostFrames);
             settings.MaxLostFrames.SetupControl(_numMaxLostFrames);
-            settings.MinimumThresholdСonfidence.SetupControl(_txtCoefMinThreshold);
+            settings.MinimumThresholdConfidence.SetupControl(_txtCoefMinThreshold);
         }
 
         #endregion Constructors
@@ -117,7 +117,7 @@ namespace Recar2.Core.UI.Controls
             _numMinLostFrames.Maximum = _numMaxLostFrames.Value;
             // Settings hold the confidence as double and the control holds it as decimal, so each
             // direction casts.
-            _txtCoefMinThreshold.Value = (decimal)settings.MinimumThresholdСonfidence.Value;
+            _txtCoefMinThreshold.Value = (decimal)settings.MinimumThresholdConfidence.Value;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Recar2.Core.UI.Controls
             settings.MaximumDetectedFrames.Value = (int)_numMaxDetectFrames.Value;
             settings.MinimumLostFrames.Value = (int)_numMinLostFrames.Value;
             settings.MaxLostFrames.Value = (int)_numMaxLostFrames.Value;
-            settings.MinimumThresholdСonfidence.Value = (double)_txtCoefMinThreshold.Value;
+            settings.MinimumThresholdConfidence.Value = (double)_txtCoefMinThreshold.Value;
             // The parameters are replaced by a whole new snapshot, not changed in place.
             _configuration.CompositeConfiguration.OpenVinoVehicleDetectionAlgorithmConfiguration.Parameters = settings.GetSnapshot();
             return true;
