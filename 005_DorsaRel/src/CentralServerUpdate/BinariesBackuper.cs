@@ -23,8 +23,8 @@ namespace DorsaRel.CentralServerUpdate
         {
             Logger.WriteToLog("Copying binaries from " + _installationPath + " to " + outputDirectoryPath + ".");
             FileSystem.CopyFiles(_installationPath, outputDirectoryPath);
-            var listFiles = new DirectoryInfo(outputDirectoryPath);
-            return listFiles.EnumerateFiles().Select(info => info.FullName).Aggregate(string.Empty, (s, s1) => s + Environment.NewLine + s1);
+            var copiedFilesDirInfo = new DirectoryInfo(outputDirectoryPath);
+            return copiedFilesDirInfo.EnumerateFiles().Select(info => info.FullName).Aggregate(string.Empty, (s, s1) => s + Environment.NewLine + s1);
         }
 
         /// <summary>
@@ -35,8 +35,8 @@ namespace DorsaRel.CentralServerUpdate
         {
             Logger.WriteToLog("Restoring binaries from " + backupBinariesDirectory + " to " + _installationPath + ".");
             FileSystem.CopyFiles(backupBinariesDirectory, _installationPath);
-            var listFiles = new DirectoryInfo(_installationPath);
-            return listFiles.EnumerateFiles().Select(info => info.FullName).Aggregate(string.Empty, (s, s1) => s + Environment.NewLine + s1);
+            var restoredFilesDirInfo = new DirectoryInfo(_installationPath);
+            return restoredFilesDirInfo.EnumerateFiles().Select(info => info.FullName).Aggregate(string.Empty, (s, s1) => s + Environment.NewLine + s1);
         }
     }
 }

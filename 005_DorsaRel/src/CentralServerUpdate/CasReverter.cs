@@ -143,9 +143,9 @@ namespace DorsaRel.CentralServerUpdate
         }
 
         /// <summary>
-        /// Deletes versioned rollback folders that are older than the one this process runs from,
-        /// so the current folder is never among them. Folders not in the versioned format are
-        /// skipped.
+        /// Deletes versioned rollback folders numbered higher than the one this process runs from,
+        /// those of the versions reverted from, so the current folder is never among them. Folders
+        /// not in the versioned format are skipped.
         /// </summary>
         private void RemoveOlderFoldersIfNeed()
         {
@@ -169,7 +169,7 @@ namespace DorsaRel.CentralServerUpdate
                 if (!IsVersionedRevertFolderInternal(looseDir))
                     continue;
 
-                if (IsVersionedFolderOlderInternal(looseDir, executivePath))
+                if (IsVersionedFolderNewerInternal(looseDir, executivePath))
                     oldDirs.Add(looseDir);
             }
 

@@ -15,7 +15,7 @@ namespace DorsaRel.CentralServerUpdate
     /// </summary>
     internal class CasUpdater : CasWorker
     {
-        private string _installatorFilePath;
+        private string _serverInstallerFilePath;
         private string _clientUpdaterFilePath;
         private string _aspNetRuntimeFilePath;
         private string _netDesktopRuntimeFilePath;
@@ -81,27 +81,27 @@ namespace DorsaRel.CentralServerUpdate
             Logger.WriteToLog("Start searching for the installer.");
             SearchInstallers();
 
-            if (string.IsNullOrEmpty(_installatorFilePath))
+            if (string.IsNullOrEmpty(_serverInstallerFilePath))
             {
                 Logger.LogError("Installer was not found");
                 return (int)ExitCode.Error;
             }
 
-            Logger.WriteToLog("Path to server install " + _installatorFilePath);
+            Logger.WriteToLog("Path to server install " + _serverInstallerFilePath);
 
             // No rollback folder means nothing to back up before the update, so preparation still
             // succeeds.
-            var lastFodler = FindLastFolderInRevertsInternal();
-            if (string.IsNullOrWhiteSpace(lastFodler))
+            var lastFolder = FindLastFolderInRevertsInternal();
+            if (string.IsNullOrWhiteSpace(lastFolder))
             {
                 Logger.WriteToLog("The last folder was not found.The backup update was not found.");
                 return (int)ExitCode.NoError;
             }
 
-            Logger.WriteToLog("The last folder is found. " + lastFodler);
-            _lastFolderInReverts = lastFodler;
+            Logger.WriteToLog("The last folder is found. " + lastFolder);
+            _lastFolderInReverts = lastFolder;
 
-            var updaterForBackupPath = Path.Combine(lastFodler, SysPaths.AppName);
+            var updaterForBackupPath = Path.Combine(lastFolder, SysPaths.AppName);
             if (!File.Exists(updaterForBackupPath))
             {
                 Logger.WriteToLog("The backup update was not found in the last folder.");
@@ -112,7 +112,7 @@ namespace DorsaRel.CentralServerUpdate
 
             // The saved updater is run with -serverbackup before anything is stopped or installed,
             // so the previous version is captured while it is still in place.
-            return LaunchBackupUpdate(updaterForBackupPath, lastFodler);
+            return LaunchBackupUpdate(updaterForBackupPath, lastFolder);
         }
 
         private void SearchInstallers()
@@ -138,11 +138,11 @@ namespace DorsaRel.CentralServerUpdate
 
             // Either package name is accepted; without one, PrepareWork stops the run with an
             // error.
-            _installatorFilePath =
+            _serverInstallerFilePath =
                 _installerFiles.FirstOrDefault(x => x.Contains("LornelioStandalone") || x.Contains("LornelioServer"));
         }
 
-        private int LaunchBackupUpdate(string updaterForBackupPath, string lastFodler)
+        private int LaunchBackupUpdate(string updaterForBackupPath, string lastFolder)
         {
             try
             {
@@ -157,7 +157,7 @@ namespace DorsaRel.CentralServerUpdate
                     Logger.WriteToLog("An old backup folder was found, the applications of which were not installed.Try to remove.");
                     try
                     {
-                        Directory.Delete(lastFodler, true);
+                        Directory.Delete(lastFolder, true);
                     }
                     catch (Exception e)
                     {
@@ -252,7 +252,7 @@ namespace DorsaRel.CentralServerUpdate
 
             var argsLine = ComposeServerInstallerCommandLineArguments(baseArgsLine);
             Logger.WriteToLog("Run the installer. Options: " + argsLine + ".");
-            var pathToInstaller = Path.Combine(SysPaths.ExecutablePath, _installatorFilePath);
+            var pathToInstaller = Path.Combine(SysPaths.ExecutablePath, _serverInstallerFilePath);
 
             var exitCodeResult = ProcessService.LaunchProgram(pathToInstaller, argsLine, true, DefaultTimeout);
             switch (exitCodeResult)
@@ -415,11 +415,11 @@ namespace DorsaRel.CentralServerUpdate
                 $"-ExecutionPolicy Bypass -File \"{scriptPath}\" {installer.InstallArguments}", _hourInstallationTimeoutMs);
 
             Logger.WriteToLog($"Exit code: {result.ExitCode}");
-            if (!String.IsNullOrWhiteSpace((result.Output)))
+            if (!String.IsNullOrWhiteSpace(result.Output))
             {
                 Logger.WriteToLog($@"Output:{Environment.NewLine}{result.Output}");
             }
-            if (!String.IsNullOrWhiteSpace((result.ErrorOutput)))
+            if (!String.IsNullOrWhiteSpace(result.ErrorOutput))
             {
                 Logger.WriteToLog($@"Error:{Environment.NewLine}{result.ErrorOutput}");
             }

@@ -47,21 +47,21 @@ namespace DorsaRel.CentralServerUpdate
                 return (int)ExitCode.CentralUpdaterInitializeError;
             }
 
-            int testResult;
+            int workResult;
             try
             {
-                testResult = DoWork();
+                workResult = DoWork();
 
-                if (testResult != (int)ExitCode.NoError)
+                if (workResult != (int)ExitCode.NoError)
                 {
-                    Logger.LogError($"The work of CSU worker went unsuccessful. Output code = {testResult}.Run follow-up action.");
+                    Logger.LogError($"The work of CSU worker went unsuccessful. Output code = {workResult}.Run follow-up action.");
                     // RebootError skips AfterWork, so no revert happens. Every other failure code
                     // still reaches AfterWork and is returned after it.
-                    if (testResult == (int)ExitCode.RebootError)
+                    if (workResult == (int)ExitCode.RebootError)
                     {
                         Logger.WriteToLog("Return the code - need to reboot.");
 
-                        return testResult;
+                        return workResult;
                     }
                 }
             }
@@ -72,11 +72,11 @@ namespace DorsaRel.CentralServerUpdate
                 return (int)ExitCode.CentralUpdaterErrorApply;
             }
 
-            Logger.WriteToLog($"Run the subsequent actions of the CSU worker with the input code {testResult}.");
+            Logger.WriteToLog($"Run the subsequent actions of the CSU worker with the input code {workResult}.");
 
             try
             {
-                AfterWork(testResult);
+                AfterWork(workResult);
             }
             catch (Exception e)
             {
@@ -85,7 +85,7 @@ namespace DorsaRel.CentralServerUpdate
                 return (int)ExitCode.CentralUpdaterErrorFinishing;
             }
 
-            return testResult;
+            return workResult;
         }
 
         internal static string FindLastFolderInReverts()
@@ -113,9 +113,9 @@ namespace DorsaRel.CentralServerUpdate
                     continue;
                 }
 
-                // Despite the name, true means path1 has the higher number, so the loop keeps the
+                // True means folderInList has the higher number, so the loop keeps the
                 // highest-numbered folder.
-                if (IsVersionedFolderOlder(folderInList, lastFolder))
+                if (IsVersionedFolderNewer(folderInList, lastFolder))
                 {
                     lastFolder = folderInList;
                 }
@@ -139,7 +139,7 @@ namespace DorsaRel.CentralServerUpdate
             return substrings.Length == 4;
         }
 
-        internal static bool IsVersionedFolderOlder(string path1, string path2)
+        internal static bool IsVersionedFolderNewer(string path1, string path2)
         {
             var onlyFolderName1 = Path.GetFileName(path1);
             var onlyFolderName2 = Path.GetFileName(path2);
@@ -201,9 +201,9 @@ namespace DorsaRel.CentralServerUpdate
             return string.Join("_", folderNumber, version, todayStr, timeStr);
         }
 
-        protected bool IsVersionedFolderOlderInternal(string path1, string path2)
+        protected bool IsVersionedFolderNewerInternal(string path1, string path2)
         {
-            return IsVersionedFolderOlder(path1, path2);
+            return IsVersionedFolderNewer(path1, path2);
         }
 
         protected static string BackupFolderName = Path.Combine(SysPaths.ExecutablePath, "Backup");

@@ -7,7 +7,7 @@ namespace DorsaRel.CentralServerUpdate
 	internal class CasWorkersFactory
 	{
 		private const string CentralServerUpdateParameterName = "-safeserverupdate";
-		private const string CentralServerReverParameterName = "-serverrevert";
+		private const string CentralServerRevertParameterName = "-serverrevert";
 		private const string CentralServerConfigBackupParameterName = "-serverbackup";
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace DorsaRel.CentralServerUpdate
 
 				worker = new CasUpdater(processService, appKillerService, installationPath, language, isCommon);
 			}
-			else if (args.Contains(CentralServerReverParameterName.ToUpperInvariant()))
+			else if (args.Contains(CentralServerRevertParameterName.ToUpperInvariant()))
 			{
 				var isCommon = GetIsCommonFromArgs(args);
 

@@ -66,7 +66,7 @@ namespace DorsaRel.ClientUpdaters
         /// </summary>
         public FrameworkElement TemplateContent
         {
-            get { return svContent.Children.Count==0 ? (FrameworkElement)null : (svContent.Children[0] as FrameworkElement);}
+            get { return svContent.Children.Count==0 ? null : svContent.Children[0] as FrameworkElement;}
             set { svContent.Children.Add(value); }
         }
 

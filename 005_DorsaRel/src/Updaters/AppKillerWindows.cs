@@ -30,9 +30,9 @@ namespace DorsaRel.Updaters
         /// </summary>
         public bool KillAll()
         {
-            var footServiceName = "LornelioServer";
-            Logger.WriteToLog("Foot service " + footServiceName);
-            _processService.LaunchManagedProgram("sc", "stop " + footServiceName, true);
+            var serviceName = "LornelioServer";
+            Logger.WriteToLog("Foot service " + serviceName);
+            _processService.LaunchManagedProgram("sc", "stop " + serviceName, true);
             return  KillAllProcessesByNameTemplate("Lornelio","Installer");
         }
 
@@ -56,14 +56,14 @@ namespace DorsaRel.Updaters
         {
             var currentCounter = 0;
             var maxCounter = SecondsForKillingProcesses;
-            var foundedProcesses = _processService.GetProcessesByNameTemplate(processNameTemplate, noKillProcessNameTemplate);
+            var foundProcesses = _processService.GetProcessesByNameTemplate(processNameTemplate, noKillProcessNameTemplate);
             // A failed Kill is ignored and retried on the next pass; the loop ends after about
             // SecondsForKillingProcesses passes.
-            while (foundedProcesses != null && foundedProcesses.Length > 0)
+            while (foundProcesses != null && foundProcesses.Length > 0)
             {
-                if (foundedProcesses.Length > 0)
+                if (foundProcesses.Length > 0)
                 {
-                    foreach (var p in foundedProcesses)
+                    foreach (var p in foundProcesses)
                     {
                         Logger.WriteToLog($"A working application has been detected ({p.ProcessName} Id - {p.Id}). Waiting for 1 second.");
                         try
@@ -73,12 +73,9 @@ namespace DorsaRel.Updaters
                                 p.Kill();
                         }catch(Exception ex){ }
                     }
-                    Thread.Sleep(250);
-                    Thread.Sleep(250);
-                    Thread.Sleep(250);
-                    Thread.Sleep(250);
+                    Thread.Sleep(1000);
                 }
-                foundedProcesses = _processService.GetProcessesByNameTemplate(processNameTemplate, noKillProcessNameTemplate);
+                foundProcesses = _processService.GetProcessesByNameTemplate(processNameTemplate, noKillProcessNameTemplate);
                 currentCounter++;
                 if (currentCounter > maxCounter)
                     break;

@@ -88,7 +88,7 @@ namespace DorsaRel.Updaters
             // Blocks in the WPF message loop until the window closes; the rest of the work happens
             // in OldVersionSaveUpdater.
             var app = new Application();
-            var updaterFilePath = GetInstallerFilePath("*client *installer*.exe");
+            var updaterFilePath = GetInstallerFilePath(ClientInstallerNameRe);
             var window = new Window
             {
                 Content = new OldVersionSaveUpdater(updaterFilePath),
@@ -104,16 +104,16 @@ namespace DorsaRel.Updaters
 
             // The "_is1" suffix is appended to the client id to form the uninstall key name.
             var regString = RegistryKeyUtil.GetWindowsUninstallKey(clientAppId + "_is1", RegistryKeyLocation.Default, RegistryWowVersion.Default);
-            var uninstal = WinRegistryHelper.ReadRegHklmValue(regString, "UninstallString");
+            var uninstallString = WinRegistryHelper.ReadRegHklmValue(regString, "UninstallString");
             
             // Looks in HKLM first and falls back to HKCU.
-            if (string.IsNullOrEmpty(uninstal))
+            if (string.IsNullOrEmpty(uninstallString))
             {
                 WriteToLog("Couldn't get uninstall path from " + RegistryKeyLocation.Hklm.ToNode(RegistryKeyLocationMode.Software) + regString);
-                uninstal = WinRegistryHelper.ReadHkcuValue(regString, "UninstallString");
+                uninstallString = WinRegistryHelper.ReadHkcuValue(regString, "UninstallString");
             }
 
-            if (string.IsNullOrEmpty(uninstal))
+            if (string.IsNullOrEmpty(uninstallString))
             {
                 WriteToLog("Couldn't get uninstall path from " + RegistryKeyLocation.Hkcu.ToNode(RegistryKeyLocationMode.Software) + regString);
                 return false;
@@ -122,11 +122,11 @@ namespace DorsaRel.Updaters
             try
             {
                 // Starts the uninstaller without waiting for it to finish.
-                Process.Start(uninstal);
+                Process.Start(uninstallString);
             }
             catch (Exception e)
             {
-                WriteToLog("Couldn't start uninstall process "+ uninstal+e);
+                WriteToLog("Couldn't start uninstall process "+ uninstallString+e);
                 return false;  
             }
             return true;

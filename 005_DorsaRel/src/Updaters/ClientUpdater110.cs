@@ -59,14 +59,14 @@ namespace DorsaRel.Updaters
                 installerParams += " /INSTALLCLOUDVERSION";
             }
             
-            StartInstaller("*client *installer*.exe", installerParams);
+            StartInstaller(ClientInstallerNameRe, installerParams);
         }
 
         /// <summary>
         /// Changes ClientPath to the executable path, so any later use of ClientPath points to the
         /// file, not the folder.
         /// </summary>
-        private void StartClient(bool unsuccessfullUpdate)
+        private void StartClient(bool unsuccessfulUpdate)
         {
             ClientPath = Path.Combine(ClientPath, ClientProcessName);
 
@@ -75,18 +75,15 @@ namespace DorsaRel.Updaters
                 throw new FileNotFoundException("There is no executable client file: " + ClientPath);
             }
 
-            var portParam = string.Empty;
-
             // Protocol 1 uses the SSL port; any other value uses the plain port.
-            portParam = NetworkProtocol == 1 ? $"-sslport {SslPort}" : $"-port {Port}";
+            var portParam = NetworkProtocol == 1 ? $"-sslport {SslPort}" : $"-port {Port}";
 
             // Backslash-escapes double quotes in the user name so it stays one argument.
             var clientParam =
-                $"-server {ServerIp} {portParam} -connectionprotocol {NetworkProtocol} -user \"{Username?.Replace("\"", "\\\"")}\" -ph {PassHash} -usertype {UserType} -noautoupdate {(unsuccessfullUpdate ? "-unsuccessfullUpdate" : "")}";
-            var passHash = Convert.ToString(PassHash);
+                $"-server {ServerIp} {portParam} -connectionprotocol {NetworkProtocol} -user \"{Username?.Replace("\"", "\\\"")}\" -ph {PassHash} -usertype {UserType} -noautoupdate {(unsuccessfulUpdate ? "-unsuccessfullUpdate" : "")}";
             // Masks the password hash in the log. An empty hash would turn Replace into an error,
             // so that case is skipped.
-            var logParam = string.IsNullOrEmpty(passHash) ? clientParam : clientParam.Replace(passHash, "***");
+            var logParam = string.IsNullOrEmpty(PassHash) ? clientParam : clientParam.Replace(PassHash, "***");
             WriteToLog("We are trying to run the client with the parameters: " + logParam);
             if (!ProcessService.LaunchManagedProgram(ClientPath, clientParam, false))
                 throw new Exception("Mistake.Failed to run the client.");
@@ -98,7 +95,7 @@ namespace DorsaRel.Updaters
         /// </summary>
         public override void Update()
         {
-            var unsuccessfullUpdate = false;
+            var unsuccessfulUpdate = false;
             try
             {
                 WriteToLog("Start to killing the processes running from the client's folder or subfolders. Version of the update.");
@@ -167,13 +164,13 @@ namespace DorsaRel.Updaters
             catch (Exception e)
             {
                 WriteToLog(e.ToString());
-                unsuccessfullUpdate = true;
+                unsuccessfulUpdate = true;
                 throw;
             }
             finally
             {
                 WriteToLog("Start the client.");
-                StartClient(unsuccessfullUpdate);
+                StartClient(unsuccessfulUpdate);
                 WriteToLog("Successfully launched the client.");
             }
         }

@@ -23,14 +23,15 @@ namespace DorsaRel.Updaters
     /// </summary>
     public class NvrServerUpdaterWindows : NvrServerUpdater
     {
-        private static readonly string RegirstryKeyPath = RegistryKeyUtil.GetComplexBrandKey(
+        private static readonly string ClientUpdateRegistryKeyPath = RegistryKeyUtil.GetComplexBrandKey(
             @"ClientUpdate",
             RegistryKeyLocation.Default,
             RegistryKeyLocationMode.Software
         );
 
         /// <summary>
-        /// One hour, used as the timeout for PowerShell scripts run by RunPowershellScript.
+        /// One hour, used as the timeout for installers and for PowerShell scripts run by
+        /// RunPowershellScript.
         /// </summary>
         private static readonly int InstallationTimeoutMs = (int)TimeSpan.FromHours(1).TotalMilliseconds;
 
@@ -221,7 +222,6 @@ namespace DorsaRel.Updaters
         /// </summary>
         private void InstallApplication(PackageInstaller package)
         {
-            var processTimeoutMs = (int)TimeSpan.FromHours(1).TotalMilliseconds;
             try
             {
                 var file = Directory.GetFiles(UpdaterPath)
@@ -232,7 +232,7 @@ namespace DorsaRel.Updaters
 
                 Logger.WriteToLog("Run " + package.Name + " installer: " + file + " with parameters " +
                                   package.InstallArguments);
-                var result = ProcessService.LaunchProgram(file, package.InstallArguments, true, processTimeoutMs);
+                var result = ProcessService.LaunchProgram(file, package.InstallArguments, true, InstallationTimeoutMs);
 
                 if (result == 0)
                     Logger.WriteToLog(package.Name + " successfully installed.");
@@ -304,10 +304,10 @@ namespace DorsaRel.Updaters
         {
             try
             {
-                var installerName = Path.Combine(UpdaterPath, "LornelioPlayer Installer.exe");
+                var installerPath = Path.Combine(UpdaterPath, "LornelioPlayer Installer.exe");
                 // 60-second timeout. If the installer is still running then, it is killed. The
                 // exit code is ignored.
-                ProcessService.LaunchProgram(installerName, "/verysilent /skiplang /withoutdeps ", true, 60000);
+                ProcessService.LaunchProgram(installerPath, "/verysilent /skiplang /withoutdeps ", true, 60000);
             }
             catch (Exception ex)
             {
@@ -325,8 +325,8 @@ namespace DorsaRel.Updaters
 
             var version = FileVersionInfo.GetVersionInfo(lornelioFile).ProductVersion;
             // Written to both HKLM and HKCU, so the value is readable from either hive.
-            WinRegistryHelper.WriteHklm64RegKeyValue(RegirstryKeyPath, ClientAutoUpdatePackageVersionRegParameter, version);
-            WinRegistryHelper.WriteHkcu64RegKeyValue(RegirstryKeyPath, ClientAutoUpdatePackageVersionRegParameter, version);
+            WinRegistryHelper.WriteHklm64RegKeyValue(ClientUpdateRegistryKeyPath, ClientAutoUpdatePackageVersionRegParameter, version);
+            WinRegistryHelper.WriteHkcu64RegKeyValue(ClientUpdateRegistryKeyPath, ClientAutoUpdatePackageVersionRegParameter, version);
         }
 
         private void UpdateClientUpdatePackPathInRegistry()
@@ -336,8 +336,8 @@ namespace DorsaRel.Updaters
             if (!Directory.Exists(fullPath))
                 throw new DirectoryNotFoundException("No client update folder found");
 
-            WinRegistryHelper.WriteHklm64RegKeyValue(RegirstryKeyPath, ClientAutoUpdatePackagePathRegParameter, fullPath);
-            WinRegistryHelper.WriteHkcu64RegKeyValue(RegirstryKeyPath, ClientAutoUpdatePackagePathRegParameter, fullPath);
+            WinRegistryHelper.WriteHklm64RegKeyValue(ClientUpdateRegistryKeyPath, ClientAutoUpdatePackagePathRegParameter, fullPath);
+            WinRegistryHelper.WriteHkcu64RegKeyValue(ClientUpdateRegistryKeyPath, ClientAutoUpdatePackagePathRegParameter, fullPath);
         }
 
         /// <summary>
@@ -371,12 +371,10 @@ namespace DorsaRel.Updaters
             try
             {
                 var pname = Path.Combine(Destinationfolder, "LornelioMonitoringAgent.exe");
-                var sinstall = "-sinstall";
-                var suninstall = "-suninstall";
                 // Uninstall first, waiting for it to finish, then install again without waiting,
                 // so the agent ends up re-registered with the current binaries.
-                ProcessService.LaunchManagedProgram(pname, suninstall, true);
-                ProcessService.LaunchManagedProgram(pname, sinstall, false);
+                ProcessService.LaunchManagedProgram(pname, "-suninstall", true);
+                ProcessService.LaunchManagedProgram(pname, "-sinstall", false);
             }
             catch (Exception ex)
             {

@@ -14,14 +14,14 @@ namespace DorsaRel.Updaters
     /// </summary>
     public partial class OldVersionSaveUpdater : UserControl
     {
-        private readonly string _clientInstallerName;
+        private readonly string _clientInstallerPath;
 
         public string UserName => Environment.UserName;
 
 
-        public OldVersionSaveUpdater(string clientInstallerName)
+        public OldVersionSaveUpdater(string clientInstallerPath)
         {
-            _clientInstallerName = clientInstallerName;
+            _clientInstallerPath = clientInstallerPath;
             InitializeComponent();
         }
 
@@ -37,7 +37,7 @@ namespace DorsaRel.Updaters
                     resString = Localization.Localization.OldVersionUpdateWarningFormatString;
                 // The format string takes one placeholder, {0}, filled with the installer file
                 // name only.
-                return string.Format(resString, Path.GetFileName(_clientInstallerName));
+                return string.Format(resString, Path.GetFileName(_clientInstallerPath));
             }
         }
 
@@ -45,7 +45,7 @@ namespace DorsaRel.Updaters
         {
             var dialog = new System.Windows.Forms.SaveFileDialog
             {
-                FileName = Path.GetFileName(_clientInstallerName),
+                FileName = Path.GetFileName(_clientInstallerPath),
                 InitialDirectory = @"C:\"
             };
             if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -55,7 +55,7 @@ namespace DorsaRel.Updaters
             {
                 // Overwrites any existing file at the chosen path. Afterwards the containing
                 // folder is opened in Explorer.
-                File.Copy(_clientInstallerName, dialog.FileName, true);
+                File.Copy(_clientInstallerPath, dialog.FileName, true);
 
                 var directoryName = Path.GetDirectoryName(dialog.FileName);
                 if (directoryName == null)

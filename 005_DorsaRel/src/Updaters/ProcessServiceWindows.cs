@@ -17,17 +17,17 @@ namespace DorsaRel.Updaters
             {
                 // MainModule throws for processes that can't be accessed (system, other-bitness or
                 // elevated ones); these are logged and skipped.
-                var lprocess = Process.GetProcesses();
-                if (lprocess.Length > 0)
+                var processes = Process.GetProcesses();
+                if (processes.Length > 0)
                 {
-                    foreach (var pr in lprocess)
+                    foreach (var pr in processes)
                     {
                         try
                         {
-                            var fullpatch = Path.GetDirectoryName(pr.MainModule.FileName);
+                            var processPath = Path.GetDirectoryName(pr.MainModule.FileName);
                             // Only the directory is compared, case-insensitively. The caller owns
                             // and must dispose the returned processes.
-                            if (fullpatch != null && string.Equals(fullpatch, searchPath, StringComparison.InvariantCultureIgnoreCase))
+                            if (processPath != null && string.Equals(processPath, searchPath, StringComparison.InvariantCultureIgnoreCase))
                                 lst.Add(pr);
                             else
                                 pr.Dispose();
@@ -140,7 +140,7 @@ namespace DorsaRel.Updaters
 
         public Process[] GetProcessesByNameTemplate(string nameTemplate, string excludeProcessNameTemplate)
         {
-            var lprocess = Process.GetProcesses();
+            var processes = Process.GetProcesses();
             string currentProcessName;
             using (var currentProcess = Process.GetCurrentProcess())
                 currentProcessName = currentProcess.ProcessName;
@@ -148,7 +148,7 @@ namespace DorsaRel.Updaters
             // Substring match is case-sensitive. The current process, names containing the
             // exclusion pattern and processes that ended before their name could be read are left
             // out and released.
-            return lprocess
+            return processes
                 .Where(process =>
                 {
                     try

@@ -12,7 +12,7 @@ namespace DorsaRel.Updaters
         private void StartServerInstaller()
         {
             // Wildcard file pattern for the server installer, started with no arguments.
-            StartInstaller("*server *installer*.exe", "");
+            StartInstaller(ServerInstallerNameRe, "");
         }
         public override void Update()
         {

@@ -48,10 +48,10 @@ namespace DorsaRel.Utils
                 var version = WinRegistryHelper.ReadRegHklmValue(RegistryKeyUtil.GetWindowsUninstallKey(RegistryKeyLocation.Default, RegistryWowVersion.Wow) + "\\RabbitMQ",
                     "DisplayVersion");
 
-                string rabbitMqDir = RegistryKeyUtil.GetSoftwareKey("Wow6432Node");
+                string wow6432SoftwareKey = RegistryKeyUtil.GetSoftwareKey("Wow6432Node");
                 var installDir =
                     (string) WinRegistryHelper.ReadRegKeyValue(RegistryHive.LocalMachine,
-                        rabbitMqDir + @"\VMware, Inc.\RabbitMQ Server", "Install_Dir");
+                        wow6432SoftwareKey + @"\VMware, Inc.\RabbitMQ Server", "Install_Dir");
 
                 // Copies the machine value into this process, because machine-level changes made
                 // after start are not seen by the process environment.

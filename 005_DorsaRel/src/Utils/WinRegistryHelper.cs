@@ -12,7 +12,7 @@ namespace DorsaRel.Utils
     internal class WinRegistryHelper
     {
         private readonly IProcessService _processService;
-        private static string RegExUtilPath => Path.Combine(Environment.SystemDirectory, "reg.exe");
+        private static string RegExePath => Path.Combine(Environment.SystemDirectory, "reg.exe");
 
         public WinRegistryHelper(IProcessService processService)
         {
@@ -152,7 +152,7 @@ namespace DorsaRel.Utils
             {
                 // /reg:32 makes reg.exe use the 32-bit registry view whatever the bitness of this
                 // process.
-                return _processService.LaunchManagedProgram(RegExUtilPath, "export " + Quote(regName) + " " + Quote(exportFilePath) + " /reg:32", true);
+                return _processService.LaunchManagedProgram(RegExePath, "export " + Quote(regName) + " " + Quote(exportFilePath) + " /reg:32", true);
             }
             catch (Exception ex)
             {
@@ -165,7 +165,7 @@ namespace DorsaRel.Utils
             try
             {
                 // /reg:64 selects the 64-bit view.
-                return _processService.LaunchManagedProgram(RegExUtilPath, "export " + Quote(regName) + " " + Quote(exportFilePath) + " /reg:64", true);
+                return _processService.LaunchManagedProgram(RegExePath, "export " + Quote(regName) + " " + Quote(exportFilePath) + " /reg:64", true);
             }
             catch (Exception ex)
             {
@@ -177,7 +177,7 @@ namespace DorsaRel.Utils
         {
             try
             {
-                return _processService.LaunchManagedProgram(RegExUtilPath, "import " + Quote(importFilePath) + " /reg:32", true);
+                return _processService.LaunchManagedProgram(RegExePath, "import " + Quote(importFilePath) + " /reg:32", true);
             }
             catch (Exception ex)
             {
@@ -189,7 +189,7 @@ namespace DorsaRel.Utils
         {
             try
             {
-                return _processService.LaunchManagedProgram(RegExUtilPath, "import " + Quote(importFilePath) + " /reg:64", true);
+                return _processService.LaunchManagedProgram(RegExePath, "import " + Quote(importFilePath) + " /reg:64", true);
             }
             catch (Exception ex)
             {
